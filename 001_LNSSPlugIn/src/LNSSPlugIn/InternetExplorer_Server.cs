@@ -59,5 +59,11 @@ namespace LNSSPlugIn
 			SMTO_ABORTIFHUNG = 0x2,
 			SMTO_NOTIMEOUTIFNOTHUNG = 0x8
 		}
+	
+		/// <summary>Reads the page text of the browser window hWnd.</summary>
+		public static string GetText(IntPtr hWnd)
+		{
+			throw new NotImplementedException();
+		}
 	}
 }

@@ -726,7 +726,7 @@ namespace LNSSPlugIn
                crmiFramework_config.SetXMLFileName(m_sConfigFile);
                curTool = crmiFramework_config.MainTool.FindTool(m_strItemId);
 
-               wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.CustomReport_New);
+               wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.NewReport);
                wizData.FilterFramework = filterFramework;
                wizData.FilterQuery = filterQuery;
                wizData.ReportId = m_strItemId;
@@ -803,7 +803,7 @@ namespace LNSSPlugIn
                // supplies the wizard's report properties.
                curTool = crmiFramework_config.MainTool.FindTool(filterFramework.GetParentID());
 
-               wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.CustomReport_Edit, m_strItemId);
+               wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.EditReport, m_strItemId);
                wizData.FilterFramework = filterFramework;
                wizData.FilterQuery = filterQuery;
                wizData.ReportId = curTool.GetProperty("id");
@@ -1170,7 +1170,7 @@ namespace LNSSPlugIn
            {
                switch (wizData.Type)
                {
-                   case Reporter.CustomReports.WizardType.ScheduleReport_New:
+                   case Reporter.CustomReports.WizardType.NewScheduleGeneralReport:
                    
                         //--for schedule report--//
                         crmiFramework_filter = new reporterCRMI.Framework();
@@ -1188,7 +1188,7 @@ namespace LNSSPlugIn
                         crmiFramework_config.SetXMLFileName(m_sConfigFile);
                         curTool = crmiFramework_config.MainTool.FindTool(m_strItemId);
 
-                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.ScheduleReport_New);
+                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.NewScheduleGeneralReport);
                         wizData.FilterFramework = filterFramework;
                         wizData.ScheduleFileName = reporterCRMI.Config.ScheduledReportsFile;
                         wizData.DataFileName = m_sDataFile;
@@ -1205,7 +1205,7 @@ namespace LNSSPlugIn
                         wizData.ReportParentId = curTool.GetProperty("parentId");
                         wizData.ScheduleId = "";
                         break;
-                case Reporter.CustomReports.WizardType.ScheduleCustomReport_New:
+                case Reporter.CustomReports.WizardType.NewScheduleCustomReport:
                     
                         //--load data--//
                         crmiFramework_filter = new reporterCRMI.Framework();
@@ -1225,7 +1225,7 @@ namespace LNSSPlugIn
                         // report, reached through the data file's parent id.
                         curTool = crmiFramework_config.MainTool.FindTool(filterFramework.GetParentID());
 
-                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.ScheduleCustomReport_New);
+                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.NewScheduleCustomReport);
 
                         wizData.ScheduleFileName = reporterCRMI.Config.ScheduledReportsFile;
                         wizData.DataFileName = m_sDataFile;
@@ -1245,14 +1245,14 @@ namespace LNSSPlugIn
                         wizData.ReportFile = filter.GetProperty("reportFile", false);
                         wizData.ReportFileSQL = filter.GetProperty("reportFileSQL", false);
                     break;
-                   case Reporter.CustomReports.WizardType.ScheduleReport_Edit:
+                   case Reporter.CustomReports.WizardType.EditScheduleReport:
 
                         //--load search queries--//
                         crmiFramework_query = new reporterCRMI.Framework();
                         crmiFramework_query.SetXMLFileName(m_plugin.FilterQueriesFile);
                         filterQuery = crmiFramework_query.LNSSFilterQuery;
 
-                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.ScheduleReport_Edit);
+                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.EditScheduleReport);
                         wizData.ScheduleFileName = reporterCRMI.Config.ScheduledReportsFile;
                         wizData.DatabaseConnectionString = GetConnectionString();
                         wizData.FilterQuery = filterQuery;
@@ -1405,7 +1405,7 @@ namespace LNSSPlugIn
                         crmiQuery.SetXMLFileName(m_plugin.FilterQueriesFile);
                         filterQuery = crmiQuery.LNSSFilterQuery;
 
-                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.ScheduleReport_Edit);
+                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.EditScheduleReport);
                         wizData.ScheduleFileName = reporterCRMI.Config.ScheduledReportsFile;
                         wizData.DatabaseConnectionString = GetConnectionString();
                         wizData.FilterQuery = filterQuery;
@@ -1500,7 +1500,7 @@ namespace LNSSPlugIn
                         // m_strItemId.
                         curTool = crmiFramework_config.MainTool.FindTool(m_strItemId);
 
-                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.ScheduleReport_New);
+                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.NewScheduleGeneralReport);
                         wizData.FilterFramework = filterFramework;
                         wizData.ScheduleFileName = reporterCRMI.Config.ScheduledReportsFile;
                         wizData.DataFileName = m_sDataFile;
@@ -1545,7 +1545,7 @@ namespace LNSSPlugIn
                         // parent id, because the custom filter has no entry of its own.
                         curTool = crmiFramework_config.MainTool.FindTool(filterFramework.GetParentID());
 
-                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.ScheduleCustomReport_New);
+                        wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.NewScheduleCustomReport);
 
                         wizData.ScheduleFileName = reporterCRMI.Config.ScheduledReportsFile;
                         wizData.DataFileName = m_sDataFile;
@@ -1941,7 +1941,7 @@ namespace LNSSPlugIn
            // Builds SelectDate wizard data around filterSpecial, which GetInstantParamList set
            // just before starting this thread. It then runs openSpecialWizard on ctrl's thread.
            Strings.SetModule("Wizards");
-           wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.SelectDate);
+           wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.CustomDateSpecify);
            wizData.UseFilter = filterSpecial;
            wizData.ReportId = m_strItemId;
            wizData.DataFileName = m_sDataFile;
@@ -1953,7 +1953,7 @@ namespace LNSSPlugIn
            // Same as the date thread, but for the profile wizard, which also receives the database
            // connection string.
            Strings.SetModule("Wizards");
-           wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.ProfileSpecialWizard);
+           wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.CustomProfileTargetSpecify);
            wizData.DatabaseConnectionString = GetConnectionString();
            wizData.UseFilter = filterSpecial;
            wizData.ReportId = m_strItemId;
@@ -1965,7 +1965,7 @@ namespace LNSSPlugIn
        {
            // Same again for the compare wizard, which also receives the connection string.
            Strings.SetModule("Wizards");
-           wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.CompareSpecialWizard);
+           wizData = new Reporter.CustomReports.WizardData(Reporter.CustomReports.WizardType.CustomCompareSpecify);
            wizData.DatabaseConnectionString = GetConnectionString();
            wizData.UseFilter = filterSpecial;
            wizData.ReportId = m_strItemId;

@@ -205,7 +205,7 @@ namespace Reporter.CustomReports
 			if( data.ReportFile == "[T29]_DeploymentsByHost.dfr" || data.ReportFile == "[T30]_DeploymentsByDate.dfr" || data.ReportFile == "[T31]_DeploymentsByPatch.dfr")
 			{
 				// [T29]_DeploymentsByHost.dfr or [T30]_DeploymentsByDate.dfr or [T31]_DeploymentsByPatch.dfr)
-				    if(data.Type==WizardType.NewCustomReport||data.Type==WizardType.EditReport)
+				    if(data.Type==WizardType.NewReport||data.Type==WizardType.EditReport)
 				    {
 					    // Deployment reports skip scan selection entirely and offer only sorting,
 					    // a date range and conditions.
@@ -253,7 +253,7 @@ namespace Reporter.CustomReports
 				// _SelectCompareItems and _SortPage; the schedule array leaves out both.
 				if( FilterHasSortOptions(data.FilterFramework.GetDefaultFilter() ) )
 				{
-					if( data.Type == WizardType.NewCustomReport ||
+					if( data.Type == WizardType.NewReport ||
 						data.Type == WizardType.EditReport )
 					{
 						_Pages = new IWizardPage[] { _WelcomePage, _ScanPropsPage, _SelectCompareItems, 
@@ -274,7 +274,7 @@ namespace Reporter.CustomReports
 				}
 				else
 				{
-					if( data.Type == WizardType.NewCustomReport ||
+					if( data.Type == WizardType.NewReport ||
 						data.Type == WizardType.EditReport )
 					{
 						_Pages = new IWizardPage[] { _WelcomePage, _ScanPropsPage, _SelectCompareItems, 
@@ -310,7 +310,7 @@ namespace Reporter.CustomReports
 			}
 			else if( FilterHasProfileOptions( data.FilterFramework.GetDefaultFilter()) )
 			{
-				if( data.Type == WizardType.NewCustomReport ||
+				if( data.Type == WizardType.NewReport ||
 					data.Type == WizardType.EditReport )
 				{
 					// Profile reports let the user choose several scans and several past targets,
@@ -337,7 +337,7 @@ namespace Reporter.CustomReports
 			}		
 			else if( FilterHasSortOptions(data.FilterFramework.GetDefaultFilter()) )
 			{
-				if( data.Type == WizardType.NewCustomReport ||
+				if( data.Type == WizardType.NewReport ||
 					data.Type == WizardType.EditReport )
 				{
 					// Sort-only reports show _SortPage after the welcome page for custom and edit
@@ -358,7 +358,7 @@ namespace Reporter.CustomReports
 					this.Text="Schedule Report Wizard";
 				}
 			}
-			else if( data.Type == WizardType.NewCustomReport ||
+			else if( data.Type == WizardType.NewReport ||
 					 data.Type == WizardType.EditReport )
 			{
 				// A report with a topCount value gets _TopCountPage; otherwise the array starts
@@ -845,7 +845,7 @@ namespace Reporter.CustomReports
 
 						// The three type groups do not overlap, so exactly one of these checks
 						// assigns _SavingThread.
-						if( _Data.Type == WizardType.NewCustomReport || 
+						if( _Data.Type == WizardType.NewReport || 
 							_Data.Type == WizardType.EditReport )
 							_SavingThread = new System.Threading.Thread( new System.Threading.ThreadStart(SaveReport) );
 
@@ -967,7 +967,7 @@ namespace Reporter.CustomReports
 					// This fixes the topcount config problem
 					// in custom editing...too complex to do this generically, or provide
 					// a better hook...
-					else if( type == WizardType.NewCustomReport || type == WizardType.EditReport )
+					else if( type == WizardType.NewReport || type == WizardType.EditReport )
 					{
 						// A top-count page at index 1 is kept; otherwise the array starts at scan
 						// selection.
@@ -1069,7 +1069,7 @@ namespace Reporter.CustomReports
 															_SelectScanPage ,_PastScanSelectPage,
 															_ConditionsPage,_NamePage , _FinalPage };
 						}
-						else if( type == WizardType.NewCustomReport || type == WizardType.EditReport )
+						else if( type == WizardType.NewReport || type == WizardType.EditReport )
 						{
 							// As in the LatestScan branch, a top-count page at index 1 is carried
 							// over, now followed by the past-scan page.
@@ -1143,7 +1143,7 @@ namespace Reporter.CustomReports
 															   _SelectScanPage , _DateTimeSelectPage,
 															   _ScheduleTimePage, 
 															   _AdvancedPage, _NamePage , _FinalPage};
-							else if( type == WizardType.NewCustomReport || type == WizardType.EditReport )
+							else if( type == WizardType.NewReport || type == WizardType.EditReport )
 								_Pages = new IWizardPage[] { _WelcomePage, _ScanPropsPage,
 															   _SelectScanPage , _DateTimeSelectPage,
 															   _ConditionsPage, _NamePage , _FinalPage};
@@ -1160,7 +1160,7 @@ namespace Reporter.CustomReports
 													   _SelectScanPage , _DateTimeSelectPage,
 													   _ConditionsPage, _NamePage , _FinalPage};
 					}
-					else if( type == WizardType.NewCustomReport || type == WizardType.EditReport )
+					else if( type == WizardType.NewReport || type == WizardType.EditReport )
 					{
 						if( _Pages[1] == _TopCountPage )
 						{
@@ -1206,7 +1206,7 @@ namespace Reporter.CustomReports
 				Filter mainFilter = null;
 				if( _Data.Type == WizardType.EditReport )
 					mainFilter = _Data.FilterFramework.FindFilter( _Data.FilterId );
-				if( _Data.Type == WizardType.NewCustomReport )
+				if( _Data.Type == WizardType.NewReport )
 					mainFilter = _Data.FilterFramework.AddFilter( _NamePage.ReportName );
 				
 				GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Saving the wizard pages data ..." );

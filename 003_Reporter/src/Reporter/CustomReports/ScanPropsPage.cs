@@ -92,7 +92,7 @@ namespace Reporter.CustomReports
 			CultureInfo ci = new CultureInfo("en-US",false);
 			Filter filter = null;
 		
-			if (_Data.Type == WizardType.CreateReport)
+			if (_Data.Type == WizardType.NewReport)
 			{
 				filter = _Data.FilterFramework.GetDefaultFilter();
 			}

@@ -12,6 +12,7 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 using reporterCRMI;
+using WFC.Wizard;
 using ProgressDialog;
 using System.Collections;
 using System.Resources;
@@ -295,7 +296,7 @@ namespace Reporter.CustomReports
 		{
 			CultureInfo enUS = new CultureInfo("en-US",false);
 			Filter newFilter = new Filter(null, null);
-			if ((_Data.Type == WizardType.NewCustomReport) || (_Data.Type == WizardType.CustomCompareSpecify) || (_Data.Type == WizardType.NewScheduleGeneralReport))
+			if ((_Data.Type == WizardType.NewReport) || (_Data.Type == WizardType.CustomCompareSpecify) || (_Data.Type == WizardType.NewScheduleGeneralReport))
 				newFilter = _Data.FilterFramework.GetDefaultFilter();
 			else if (_Data.Type == WizardType.EditReport)
 				newFilter = _Data.FilterFramework.FindFilter(_Data.FilterId);
@@ -533,7 +534,7 @@ namespace Reporter.CustomReports
 				// empty host list.
 				lvStandard.Items.Clear();
 				// populate own fields
-				if ((_Data.Type == WizardType.EditReport) || (_Data.Type == WizardType.NewCustomReport) || (_Data.Type == WizardType.CustomCompareSpecify)
+				if ((_Data.Type == WizardType.EditReport) || (_Data.Type == WizardType.NewReport) || (_Data.Type == WizardType.CustomCompareSpecify)
 					|| (_Data.Type == WizardType.NewScheduleGeneralReport))
 					LoadData();
 				else if (_Data.Type == WizardType.EditScheduleReport)

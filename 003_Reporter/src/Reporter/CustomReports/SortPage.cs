@@ -71,7 +71,7 @@ namespace Reporter.CustomReports
 			System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US", false);
 
 			Filter filter = new reporterCRMI.Filter(null, null);
-			if (_Data.Type == WizardType.FilterGeneration)
+			if (_Data.Type == WizardType.NewReport)
 				filter = _Data.FilterFramework.GetDefaultFilter();
 			else if (_Data.Type == WizardType.EditReport)
 				filter = _Data.FilterFramework.FindFilter(_Data.FilterId);
@@ -175,7 +175,7 @@ namespace Reporter.CustomReports
 			_IsInitialized = true;
 			try
 			{
-				if (_Data.Type == WizardType.EditReport || _Data.Type == WizardType.FilterGeneration)
+				if (_Data.Type == WizardType.EditReport || _Data.Type == WizardType.NewReport)
 				{
 					// In both types the inner controls follow the default filter, even when
 					// LoadData then reads an edited filter.

@@ -250,7 +250,7 @@ namespace Reporter.CustomReports
 			_IsInitialized = true;
 			try
 			{
-				if (_Data.Type == WizardType.FilterGeneration || _Data.Type == WizardType.EditReport)
+				if (_Data.Type == WizardType.NewReport || _Data.Type == WizardType.EditReport)
 					LoadData();
 				else
 					LoadScheduledData();
@@ -268,7 +268,7 @@ namespace Reporter.CustomReports
 			System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US", false);
 
 			Filter filter = new reporterCRMI.Filter(null, null);
-			if (_Data.Type == WizardType.FilterGeneration)
+			if (_Data.Type == WizardType.NewReport)
 				filter = _Data.FilterFramework.GetDefaultFilter();
 			else if (_Data.Type == WizardType.EditReport)
 				filter = _Data.FilterFramework.FindFilter(_Data.FilterId);

@@ -1,0 +1,30 @@
+using System;
+using System.Windows.Forms;
+using reporterCRMI;
+
+namespace Reporter.CustomReports
+{
+    public class FilterConditionsPage : UserControl, IWizardPage
+    {
+        private ResStrings _Strings;
+        public class ConditionItem
+        {
+            public int Condition;
+            public int ImageIndex;
+            public string Name;
+            public string Operator;
+            public string StrCondition;
+            public string Value;
+        }
+
+        private WizardData _Data;
+
+        public int InitializePage() { throw new NotImplementedException(); }
+        public ResStrings Strings { get { return _Strings; } set { _Strings = value; } }
+        public bool ValidateData() { throw new NotImplementedException(); }
+        public Control Page { get { return this; } }
+        public WizardData Data { get { return _Data; } set { _Data = value; } }
+        public void SaveData(Filter filter, WizardData wizData) { throw new NotImplementedException(); }
+        public void SaveScheduleData(WizardData wizData) { throw new NotImplementedException(); }
+    }
+}

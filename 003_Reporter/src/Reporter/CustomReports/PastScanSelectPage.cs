@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+using reporterCRMI;
+
+namespace Reporter.CustomReports
+{
+    public class PastScanSelectPage : UserControl, IWizardPage
+    {
+        private ResStrings _Strings;
+        public string FilterProfile { set { throw new NotImplementedException(); } }
+        public string[] FilterTargets { set { throw new NotImplementedException(); } }
+        public bool MultipleTargets { set { throw new NotImplementedException(); } }
+
+        private WizardData _Data;
+
+        public int InitializePage() { throw new NotImplementedException(); }
+        public ResStrings Strings { get { return _Strings; } set { _Strings = value; } }
+        public bool ValidateData() { throw new NotImplementedException(); }
+        public Control Page { get { return this; } }
+        public WizardData Data { get { return _Data; } set { _Data = value; } }
+        public void SaveData(Filter filter, WizardData wizData) { throw new NotImplementedException(); }
+        public void SaveScheduleData(WizardData wizData) { throw new NotImplementedException(); }
+    }
+}
