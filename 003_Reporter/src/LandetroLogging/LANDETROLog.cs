@@ -2,6 +2,7 @@
  * The second logging API that EditFilterDialog uses; it writes to the program's log.
  */
 using System;
+using GfiLogging;
 
 namespace LandetroLogging
 {
@@ -11,12 +12,12 @@ namespace LandetroLogging
     {
         public static void LogEntry(LANDETROLogType type, string message)
         {
-            throw new NotImplementedException();
+            GFILog.Write(type.ToString(), message);
         }
 
         public static void LogEntry(LANDETROLogType type, string format, params object[] args)
         {
-            throw new NotImplementedException();
+            GFILog.Write(type.ToString(), String.Format(format, args));
         }
     }
 }
