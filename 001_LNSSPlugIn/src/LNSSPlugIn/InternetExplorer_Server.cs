@@ -60,10 +60,23 @@ namespace LNSSPlugIn
 			SMTO_NOTIMEOUTIFNOTHUNG = 0x8
 		}
 	
-		/// <summary>Reads the page text of the browser window hWnd.</summary>
+		/// <summary>
+		/// Reads the page text of the browser window hWnd: asks the window for its document
+		/// (WM_HTML_GETOBJECT), takes the document object from the result and reads the text of
+		/// its body. A window that gives no document gives empty text.
+		/// </summary>
 		public static string GetText(IntPtr hWnd)
 		{
-			throw new NotImplementedException();
+			uint msg = RegisterWindowMessage("WM_HTML_GETOBJECT");
+			UIntPtr result;
+			SendMessageTimeout(hWnd, msg, UIntPtr.Zero, IntPtr.Zero, SendMessageTimeoutFlags.SMTO_ABORTIFHUNG, 1000, out result);
+			if (result == UIntPtr.Zero)
+				return "";
+			// IID_IHTMLDocument
+			object document = ObjectFromLresult(result, new Guid("626FC520-A41E-11CF-A731-00A0C9082637"), IntPtr.Zero);
+			object body = document.GetType().InvokeMember("body", System.Reflection.BindingFlags.GetProperty, null, document, null);
+			object text = body == null ? null : body.GetType().InvokeMember("innerText", System.Reflection.BindingFlags.GetProperty, null, body, null);
+			return text == null ? "" : text.ToString();
 		}
 	}
 }

@@ -734,7 +734,7 @@ namespace LNSSPlugIn
                wizData.ReportDescription = curTool.GetProperty("description");
                // The full image path is used for the wizard icon and, on success, for both image
                // arguments of the new tree node.
-               string imageIndex = m_plugin.ImagesFolder + "\\" + curTool.GetProperty("imageIndex");
+               string imageIndex = System.IO.Path.Combine(m_plugin.ImagesFolder, curTool.GetProperty("imageIndex"));
                wizData.ReportIcon = new Bitmap(imageIndex);
                wizData.ReportIconIndex = curTool.GetProperty("imageIndex");
                wizData.DataFileName = m_sDataFile;
@@ -809,7 +809,7 @@ namespace LNSSPlugIn
                wizData.ReportId = curTool.GetProperty("id");
                wizData.ReportName = curTool.GetProperty("name");
                wizData.ReportDescription = curTool.GetProperty("description");
-               wizData.ReportIcon = new Bitmap(m_plugin.ImagesFolder + "\\" + curTool.GetProperty("imageIndex"));
+               wizData.ReportIcon = new Bitmap(System.IO.Path.Combine(m_plugin.ImagesFolder, curTool.GetProperty("imageIndex")));
                wizData.DataFileName = m_sDataFile;
                wizData.DatabaseConnectionString = GetConnectionString();
                wizData.ReportParentId = curTool.GetProperty("parentId");
@@ -1198,7 +1198,7 @@ namespace LNSSPlugIn
                         wizData.ReportName = curTool.GetProperty("name");
                         wizData.ReportDescription = curTool.GetProperty("description");
                         string imageIndex = curTool.GetProperty("imageIndex");
-                        wizData.ReportIcon = new Bitmap(m_plugin.ImagesFolder + "\\" + imageIndex);
+                        wizData.ReportIcon = new Bitmap(System.IO.Path.Combine(m_plugin.ImagesFolder, imageIndex));
                         wizData.ReportIconIndex = imageIndex;
                         wizData.ApplicationId = m_sMainPluginId;
                         wizData.ApplicationName = m_plugin.ProductName;
@@ -1232,7 +1232,7 @@ namespace LNSSPlugIn
                         wizData.ReportId = m_strItemId;
                         string imageIndex_SCRN = curTool.GetProperty("imageIndex");
 
-                        wizData.ReportIcon = new Bitmap(m_plugin.ImagesFolder + "\\" + imageIndex_SCRN);
+                        wizData.ReportIcon = new Bitmap(System.IO.Path.Combine(m_plugin.ImagesFolder, imageIndex_SCRN));
                         wizData.ReportIconIndex = imageIndex_SCRN;
                         wizData.ApplicationId = m_sMainPluginId;
                         wizData.ApplicationName = m_plugin.ProductName;
@@ -1302,7 +1302,7 @@ namespace LNSSPlugIn
                         // receives null instead of partly filled data.
                         if (imageIndex_SRE != "")
                         {
-                            wizData.ReportIcon = new Bitmap(m_plugin.ImagesFolder + "\\" + imageIndex_SRE);
+                            wizData.ReportIcon = new Bitmap(System.IO.Path.Combine(m_plugin.ImagesFolder, imageIndex_SRE));
                             wizData.ReportIconIndex = imageIndex_SRE;
                         }
                         else
@@ -1457,7 +1457,7 @@ namespace LNSSPlugIn
 
                         if (imageIndexEdit != "")
                         {
-                            wizData.ReportIcon = new Bitmap(m_plugin.ImagesFolder + "\\" + imageIndexEdit);
+                            wizData.ReportIcon = new Bitmap(System.IO.Path.Combine(m_plugin.ImagesFolder, imageIndexEdit));
                             wizData.ReportIconIndex = imageIndexEdit;
                         }
                         else
@@ -1510,7 +1510,7 @@ namespace LNSSPlugIn
                         wizData.ReportName = curTool.GetProperty("name");
                         wizData.ReportDescription = curTool.GetProperty("description");
                         string imageIndex = curTool.GetProperty("imageIndex");
-                        wizData.ReportIcon = new Bitmap(m_plugin.ImagesFolder + "\\" + imageIndex);
+                        wizData.ReportIcon = new Bitmap(System.IO.Path.Combine(m_plugin.ImagesFolder, imageIndex));
                         wizData.ReportIconIndex = imageIndex;
                         wizData.ApplicationId = m_sMainPluginId;
                         wizData.ApplicationName = m_plugin.ProductName;
@@ -1553,7 +1553,7 @@ namespace LNSSPlugIn
 
                         string imageIndex_SCRN = curTool.GetProperty("imageIndex");
 
-                        wizData.ReportIcon = new Bitmap(m_plugin.ImagesFolder + "\\" + imageIndex_SCRN);
+                        wizData.ReportIcon = new Bitmap(System.IO.Path.Combine(m_plugin.ImagesFolder, imageIndex_SCRN));
                         wizData.ReportIconIndex = imageIndex_SCRN;
                         wizData.ApplicationId = m_sMainPluginId;
                         wizData.ApplicationName = m_plugin.ProductName;
@@ -1707,7 +1707,7 @@ namespace LNSSPlugIn
                     if (MessageBox.Show(Strings.GetString("IDS_AddFavoriteRep"), Strings.GetString("IDS_Confirm"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
                         // The same full image path is sent for both images of the favourite node.
-                        string imageIndex = m_plugin.ImagesFolder + "\\" + curTool.GetProperty("imageIndex");
+                        string imageIndex = System.IO.Path.Combine(m_plugin.ImagesFolder, curTool.GetProperty("imageIndex"));
                         ((FrameworkPlugin)this)._Framework.SendRequest(this, "MainApp", "AddFavoriteReport", false,
                             this,
                             curTool.GetProperty("name"),
@@ -1746,7 +1746,7 @@ namespace LNSSPlugIn
                         // report's config entry.
                         FxTool parentTool = crmi1.MainTool.FindTool(filterFramework.GetParentID());
 
-                        string imageIndex = m_plugin.ImagesFolder + "\\" + parentTool.GetProperty("imageIndex");
+                        string imageIndex = System.IO.Path.Combine(m_plugin.ImagesFolder, parentTool.GetProperty("imageIndex"));
 
                         ((FrameworkPlugin)this)._Framework.SendRequest(this, "MainApp", "AddFavoriteReport", false,
                             this,
@@ -1769,8 +1769,8 @@ namespace LNSSPlugIn
 
         /// <summary>
         /// After confirmation, clears the favourite flag in the config XML for favrep ids, or in
-        /// the data XML otherwise, and asks the host to remove the node. The id passed to FindTool,
-        /// FindFilter and the host keeps its fav prefix.
+        /// the data XML otherwise, and asks the host to remove the node. FindTool and FindFilter get
+        /// the id without its fav prefix; the host gets the favourite node's own id.
         /// </summary>
         public void EventOnAction_RemoveFavoriteReport(object sender)
         {
@@ -1784,7 +1784,7 @@ namespace LNSSPlugIn
                     {
                         reporterCRMI.Framework crmi = new reporterCRMI.Framework();
                         crmi.SetXMLFileName(m_sConfigFile);
-                        FxTool curTool = crmi.MainTool.FindTool(m_strItemId);
+                        FxTool curTool = crmi.MainTool.FindTool(m_strItemId.Remove(0, 3));
                         curTool.SetProperty("favorite", "0");
                         curTool.SaveConfig(m_sConfigFile);
                     }
@@ -1794,8 +1794,8 @@ namespace LNSSPlugIn
                         crmi.SetXMLFileName(m_sDataFile);
 
                         FilterFramework filterFramework = crmi.LNSSData;
-                        filterFramework.MoveToTool(m_strItemId);
-                        Filter filter = filterFramework.FindFilter(m_strItemId);
+                        filterFramework.MoveToTool(m_strItemId.Remove(0, 3));
+                        Filter filter = filterFramework.FindFilter(m_strItemId.Remove(0, 3));
 
                         filter.SetProperty("favorite", false, "0");
                         filter.SaveFilters(m_sDataFile);

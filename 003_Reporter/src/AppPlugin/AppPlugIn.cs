@@ -4,9 +4,13 @@
  */
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using CommInterface;
+using GfiLogging;
 using reporterCRMI;
 
 namespace AppPlugin
@@ -23,6 +27,7 @@ namespace AppPlugin
 
     public class AppPlugIn : FrameworkPlugin
     {
+        /// <summary>The host's control: the special wizards run on its thread (set by the host).</summary>
         public static UserControl AppCtrl;
         protected bool m_bLoading;
         protected Hashtable m_hGeneratedReportPlugins = new Hashtable();
@@ -31,26 +36,147 @@ namespace AppPlugin
         protected string m_sDataFile;
         protected string m_sDatabaseType;
         protected string m_sMainPluginId;
+        /// <summary>Id of the host's selected node; the host sets it through OnRequest("SelectNode").</summary>
         public string m_strItemId = "";
 
-        public ResStrings Strings { get { throw new NotImplementedException(); } }
+        private readonly ResStrings m_strings = new ResStrings(Config.ModuleStringsFile);
+        private UserControl m_browser;
+        private TextBox m_reportFile;
 
-        public void CreateBrowserPlugin() { throw new NotImplementedException(); }
-        public UserControl GetPluginControl() { throw new NotImplementedException(); }
-        public int OnRequest(IPlugin iPlugin, string name, object[] param) { throw new NotImplementedException(); }
-        public string GetConnectionString() { throw new NotImplementedException(); }
-        public string GetDatabaseType() { throw new NotImplementedException(); }
-        public void RenameNodeOnly(string name) { throw new NotImplementedException(); }
-        public bool GetValidLicenseKey() { throw new NotImplementedException(); }
-        public bool IsSchedulingServiceRunning() { throw new NotImplementedException(); }
-        public void LoadReport(string id, string runCondition) { throw new NotImplementedException(); }
+        /// <summary>The licence library's key check: 0 for a valid key.</summary>
+        [DllImport("modlop.dll", CallingConvention = CallingConvention.StdCall)]
+        private static extern int GetData([MarshalAs(UnmanagedType.LPWStr)] string dataParam);
 
-        public virtual int EditScheduledDefaultReportSettings(string scheduleId) { throw new NotImplementedException(); }
-        public virtual Bitmap GetIcon(string imageIndex) { throw new NotImplementedException(); }
-        public virtual string[] GetInstantParamList(string runCondition, string connectionString, string databaseType, UserControl appCtrl) { throw new NotImplementedException(); }
-        public virtual string GetPropertyPageTitle(bool addFilter) { throw new NotImplementedException(); }
-        public virtual IEntityPlugin GetReportParams() { throw new NotImplementedException(); }
-        public virtual string GetSQLForSubReport(string subReport, string[] conditions) { throw new NotImplementedException(); }
-        public virtual string GetSqlString(string queryId, string[] conditions) { throw new NotImplementedException(); }
+        /// <summary>The program's strings (Strings.xml of the install folder).</summary>
+        public ResStrings Strings { get { return m_strings; } }
+
+        /// <summary>The scheduling service writes its process id to this file while it runs.</summary>
+        public static string SchedulerPidFile { get { return Path.Combine(Config.InstallFolder, "Scheduler.pid"); } }
+
+        /// <summary>
+        /// Builds the plug-in's control: the product name and the file of the last report produced
+        /// (ShowReport). Also takes the database type from the connection string.
+        /// </summary>
+        public void CreateBrowserPlugin()
+        {
+            m_sDatabaseType = GetDatabaseType();
+            m_browser = new UserControl();
+            m_browser.Dock = DockStyle.Fill;
+            m_reportFile = new TextBox();
+            m_reportFile.ReadOnly = true;
+            m_reportFile.Dock = DockStyle.Top;
+            Label title = new Label();
+            title.Text = m_plugin.ProductName;
+            title.Dock = DockStyle.Top;
+            title.Height = 30;
+            title.Font = new Font(title.Font, FontStyle.Bold);
+            m_browser.Controls.Add(m_reportFile);
+            m_browser.Controls.Add(title);
+        }
+
+        public UserControl GetPluginControl()
+        {
+            return m_browser;
+        }
+
+        /// <summary>Shows the path of a produced report in the plug-in's control.</summary>
+        protected void ShowReport(string reportFile)
+        {
+            m_reportFile.Text = reportFile;
+        }
+
+        /// <summary>
+        /// Messages from the host. "SelectNode" (param[0]: the node id) makes that node the item
+        /// the menus and actions work on. Returns 0 when handled, -1 for an unknown message.
+        /// </summary>
+        public int OnRequest(IPlugin iPlugin, string name, object[] param)
+        {
+            if (name == "SelectNode")
+            {
+                m_strItemId = (string)param[0];
+                return 0;
+            }
+            GFILog.LogEntry(GFILogType.Warning, "Unknown request " + name);
+            return -1;
+        }
+
+        public string GetConnectionString()
+        {
+            return new PluginSettings(m_plugin.SettingsDTAFile, m_plugin.ConnectionStringFile).ConnectionString;
+        }
+
+        /// <summary>"DB_MSACCESS" for a Jet provider, "DB_MSSQLSERVER" for SQLOLEDB, else "".</summary>
+        public string GetDatabaseType()
+        {
+            string connection = GetConnectionString().ToUpperInvariant();
+            if (connection.Contains("MICROSOFT.JET.OLEDB"))
+                return "DB_MSACCESS";
+            if (connection.Contains("SQLOLEDB"))
+                return "DB_MSSQLSERVER";
+            return "";
+        }
+
+        /// <summary>Asks the host to give the selected node a new text.</summary>
+        public void RenameNodeOnly(string name)
+        {
+            _Framework.SendRequest(this, "MainApp", "RenameNode", false, m_strItemId, name);
+        }
+
+        /// <summary>
+        /// The key of the plug-in's licensing file must be present and pass the licence library's
+        /// check; otherwise the invalid-key message is shown and false returned.
+        /// </summary>
+        public bool GetValidLicenseKey()
+        {
+            string key = new Licensing(m_plugin.LicensingFile).LicenseKey;
+            int state = -1;
+            if (key != null && key.Trim().Length > 0)
+            {
+                try
+                {
+                    state = GetData(key);
+                }
+                catch (Exception ex)
+                {
+                    GFILog.LogEntry(GFILogType.Error, "Licence check failed: " + ex.Message);
+                }
+            }
+            if (state == 0)
+                return true;
+            GFILog.LogEntry(GFILogType.Error, "No valid licence key in " + m_plugin.LicensingFile);
+            ResStrings strings = new ResStrings(Config.ModuleStringsFile);
+            strings.SetModule("MessageBoxes");
+            MessageBox.Show(strings.GetString("IDS_InvalidKey"), m_plugin.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            return false;
+        }
+
+        /// <summary>True while the process named in SchedulerPidFile runs.</summary>
+        public bool IsSchedulingServiceRunning()
+        {
+            try
+            {
+                Process.GetProcessById(Int32.Parse(File.ReadAllText(SchedulerPidFile).Trim()));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                GFILog.LogEntry(GFILogType.Error, "The scheduling service is not running: " + ex.Message);
+                return false;
+            }
+        }
+
+        public void LoadReport(string id, string runCondition)
+        {
+            GFILog.LogEntry(GFILogType.Error, "LoadReport is not written yet (" + id + ", " + runCondition + ")");
+            throw new NotImplementedException("LoadReport");
+        }
+
+        public virtual int EditScheduledDefaultReportSettings(string scheduleId) { return -1; }
+        public virtual Bitmap GetIcon(string imageIndex) { return null; }
+        public virtual string[] GetInstantParamList(string runCondition, string connectionString, string databaseType, UserControl appCtrl) { return null; }
+        public virtual string GetPropertyPageTitle(bool addFilter) { return ""; }
+        public virtual IEntityPlugin GetReportParams() { return null; }
+        public virtual string GetSQLForSubReport(string subReport, string[] conditions) { return ""; }
+        public virtual string GetSqlString(string queryId, string[] conditions) { return null; }
     }
 }

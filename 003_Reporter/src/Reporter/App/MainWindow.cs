@@ -1,9 +1,281 @@
+/*
+ * The program's main window and the plug-in's host: loads the plug-in named in Plugins.xml and
+ * shows its report tree (reports with their custom reports, favourites, scheduled reports), its
+ * control, and the context menu and toolbar the plug-in gives for the selected node. It does what
+ * the plug-in asks of its host (IFramework): nodes added, deleted, renamed, and the SendRequest
+ * messages.
+ */
 using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using System.Xml;
+using AppPlugin;
+using CommInterface;
+using reporterCRMI;
+
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace Reporter.App
 {
-    public class MainWindow : Form
+    public class MainWindow : Form, IFramework
     {
+        internal readonly TreeView tree = new TreeView();
+        internal readonly ToolStrip toolbar = new ToolStrip();
+        internal readonly ContextMenuStrip menu = new ContextMenuStrip();
+        internal readonly AppPlugIn plugin;
+        private readonly ImageList images = new ImageList();
+        private readonly PluginConfig pluginConfig;
+        private TreeNode reports, favorites, scheduled;
+
+        public MainWindow()
+        {
+            XmlDocument plugins = new XmlDocument();
+            plugins.Load(Config.PluginsFile);
+            pluginConfig = new PluginConfig(((XmlElement)plugins.SelectSingleNode("Plugins/plugin")).GetAttribute("id"));
+            Text = "Reporter - " + pluginConfig.ProductName;
+            Size = new Size(900, 600);
+
+            plugin = (AppPlugIn)Activator.CreateInstance(Assembly.LoadFrom(pluginConfig.AssemblyFile).GetType(pluginConfig.TypeName, true));
+            plugin._Framework = this;
+            ((IPlugin)plugin).Initialize();
+
+            SplitContainer split = new SplitContainer();
+            split.Dock = DockStyle.Fill;
+            split.SplitterDistance = 320;
+            tree.Dock = DockStyle.Fill;
+            tree.ImageList = images;
+            tree.HideSelection = false;
+            tree.AfterSelect += delegate { SelectItem(); BuildToolbar(); };
+            tree.NodeMouseClick += TreeNodeMouseClick;
+            split.Panel1.Controls.Add(tree);
+            UserControl control = ((IPlugin)plugin).PluginControl;
+            split.Panel2.Controls.Add(control);
+            AppPlugIn.AppCtrl = control;
+            Controls.Add(split);
+            Controls.Add(toolbar);
+            LoadTree();
+        }
+
+        private void LoadTree()
+        {
+            reports = AddNode(tree.Nodes, "Reports", "Reports", PluginIcon("Reports.bmp"));
+            favorites = AddNode(tree.Nodes, "Favorites", "Favourites", PluginIcon("Favorites.bmp"));
+            scheduled = AddNode(tree.Nodes, "ScheduledReports", "Scheduled reports", PluginIcon("Scheduled.bmp"));
+
+            // Reports: the config's tools, under their parent tool when it is listed before them.
+            Framework config = new Framework();
+            config.SetXMLFileName(pluginConfig.PluginConfigFile);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(pluginConfig.PluginConfigFile);
+            foreach (XmlElement element in doc.SelectNodes("Configuration/ToolsTree/tool"))
+            {
+                FxTool tool = config.MainTool.FindTool(element.GetAttribute("id"));
+                TreeNode parent = FindNode(tool.GetProperty("parentId")) ?? reports;
+                string image = ImageFile(tool.GetProperty("imageIndex"));
+                AddNode(parent.Nodes, element.GetAttribute("id"), tool.GetProperty("name"), image);
+                if (tool.GetProperty("favorite") == "1")
+                    AddNode(favorites.Nodes, "fav" + element.GetAttribute("id"), tool.GetProperty("name"), image);
+            }
+
+            // Custom reports: the data file's filters, under their report.
+            Framework data = new Framework();
+            data.SetXMLFileName(pluginConfig.PluginDataFile);
+            doc.Load(pluginConfig.PluginDataFile);
+            foreach (XmlElement element in doc.SelectNodes("Configuration/Tools/tool/Filters/filter"))
+            {
+                string id = element.GetAttribute("id");
+                TreeNode report = FindNode(((XmlElement)element.ParentNode.ParentNode).GetAttribute("toolId"));
+                if (!id.StartsWith("filter") || report == null)
+                    continue;
+                data.LNSSData.MoveToTool(report.Name);
+                Filter filter = data.LNSSData.FindFilter(id);
+                AddNode(report.Nodes, id, filter.GetProperty("name", false), report.ImageKey);
+                if (filter.GetProperty("favorite", false) == "1")
+                    AddNode(favorites.Nodes, "fav" + id, filter.GetProperty("name", false), report.ImageKey);
+            }
+            LoadSchedules();
+            reports.Expand();
+            favorites.Expand();
+        }
+
+        private void LoadSchedules()
+        {
+            scheduled.Nodes.Clear();
+            Framework framework = new Framework();
+            framework.SetXMLFileName(Config.ScheduledReportsFile);
+            ScheduleSettings schedules = framework.ScheduleReports;
+            for (bool found = schedules.MoveFirstReport(); found; found = schedules.MoveNextReport())
+                AddNode(scheduled.Nodes, schedules.GetProperty("id"), schedules.GetProperty("description"), scheduled.ImageKey);
+            scheduled.Expand();
+        }
+
+        private TreeNode AddNode(TreeNodeCollection nodes, string id, string text, string imageKey)
+        {
+            return nodes.Add(id, text, imageKey, imageKey);
+        }
+
+        internal TreeNode FindNode(string id)
+        {
+            TreeNode[] found = tree.Nodes.Find(id, true);
+            return found.Length > 0 ? found[0] : null;
+        }
+
+        /// <summary>The image list's key for an image file, a path or a name in the plug-in's images folder.</summary>
+        private string ImageFile(string file)
+        {
+            if (file == null || file.Length == 0)
+                return "";
+            file = Path.Combine(pluginConfig.ImagesFolder, file);
+            if (!images.Images.ContainsKey(file))
+                images.Images.Add(file, new Bitmap(file));
+            return file;
+        }
+
+        /// <summary>The image list's key for one of the plug-in's icons.</summary>
+        private string PluginIcon(string name)
+        {
+            images.Images.Add(name, plugin.GetIcon(name));
+            return name;
+        }
+
+        /// <summary>Tells the plug-in which node its menus and actions work on.</summary>
+        private void SelectItem()
+        {
+            ((IPlugin)plugin).OnRequest((IPlugin)plugin, "SelectNode", new object[] { tree.SelectedNode == null ? "" : tree.SelectedNode.Name });
+        }
+
+        private void TreeNodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+        {
+            if (e.Button != MouseButtons.Right)
+                return;
+            tree.SelectedNode = e.Node;
+            BuildMenu();
+            if (menu.Items.Count > 0)
+                menu.Show(tree, e.Location);
+        }
+
+        /// <summary>The selected node's context menu: the plug-in's actions; Edit for a scheduled report.</summary>
+        internal void BuildMenu()
+        {
+            SelectItem();
+            menu.Items.Clear();
+            AddItems(((IPlugin)plugin).ContextMenuActions, menu.Items, false);
+            TreeNode node = tree.SelectedNode;
+            if (node != null && node.Parent == scheduled)
+            {
+                ResStrings strings = new ResStrings(Config.ModuleStringsFile);
+                strings.SetModule("ContextMenus");
+                menu.Items.Add(strings.GetString("IDS_Edit"), null, delegate { plugin.EditScheduledDefaultReportSettings(node.Name); }).Name = "EditSchedule";
+            }
+        }
+
+        internal void BuildToolbar()
+        {
+            SelectItem();
+            toolbar.Items.Clear();
+            AddItems(((IPlugin)plugin).ToolbarActions, toolbar.Items, true);
+        }
+
+        /// <summary>Menu items or buttons for actions; sub-actions become a sub-menu; a click runs the action.</summary>
+        private void AddItems(ActionsCollection actions, ToolStripItemCollection items, bool buttons)
+        {
+            foreach (ActionItem action in actions)
+            {
+                if (action.BeginGroup && items.Count > 0)
+                    items.Add(new ToolStripSeparator());
+                ToolStripItem item;
+                if (action.SubActions.Count > 0)
+                {
+                    ToolStripDropDownItem dropDown = buttons ? (ToolStripDropDownItem)new ToolStripDropDownButton(action.Text, action.Image) : new ToolStripMenuItem(action.Text, action.Image);
+                    AddItems(action.SubActions, dropDown.DropDownItems, false);
+                    item = dropDown;
+                }
+                else
+                {
+                    item = buttons ? (ToolStripItem)new ToolStripButton(action.Text, action.Image) : new ToolStripMenuItem(action.Text, action.Image);
+                    ActionItem clicked = action;
+                    item.Click += delegate { clicked.Invoke(); };
+                }
+                item.Name = action.Name;
+                items.Add(item);
+            }
+        }
+
+        /// <summary>Runs work on the window's thread (the plug-in calls from its worker threads too).</summary>
+        private void OnWindowThread(MethodInvoker work)
+        {
+            if (InvokeRequired)
+                Invoke(work);
+            else
+                work();
+        }
+
+        public void AddSubnodes(IPlugin plugin, string parentId, string pluginId, string name, string id, string image, string selectedImage, bool hasChildren, bool expand)
+        {
+            OnWindowThread(delegate
+            {
+                TreeNode parent = FindNode(parentId);
+                AddNode(parent.Nodes, id, name, ImageFile(image));
+                if (expand)
+                    parent.Expand();
+            });
+        }
+
+        public void DeleteNode(string id)
+        {
+            OnWindowThread(delegate
+            {
+                TreeNode node = FindNode(id);
+                if (node != null)
+                    node.Remove();
+            });
+        }
+
+        /// <summary>
+        /// The plug-in's messages: AddFavoriteReport (plug-in, name, id, image, selected image,
+        /// plug-in id), RemoveFavoriteReport (id, plug-in id), RenameNode (id, name),
+        /// RefreshNodeBefore/RefreshNodeAfter (around a report run), UpdateToolbar,
+        /// AddNewScheduledReport and RefreshScheduledList (the scheduled reports are read again).
+        /// </summary>
+        public object SendRequest(object sender, string target, string message, bool wait, params object[] param)
+        {
+            OnWindowThread(delegate
+            {
+                switch (message)
+                {
+                    case "AddFavoriteReport":
+                        AddNode(favorites.Nodes, (string)param[2], (string)param[1], ImageFile((string)param[3]));
+                        break;
+                    case "RemoveFavoriteReport":
+                        TreeNode favorite = FindNode((string)param[0]);
+                        if (favorite != null && favorite.Parent == favorites)
+                            favorite.Remove();
+                        break;
+                    case "RenameNode":
+                        FindNode((string)param[0]).Text = (string)param[1];
+                        break;
+                    case "RefreshNodeBefore":
+                        UseWaitCursor = true;
+                        break;
+                    case "RefreshNodeAfter":
+                        UseWaitCursor = false;
+                        break;
+                    case "UpdateToolbar":
+                        BuildToolbar();
+                        break;
+                    case "AddNewScheduledReport":
+                    case "RefreshScheduledList":
+                        LoadSchedules();
+                        break;
+                    default:
+                        GfiLogging.GFILog.LogEntry(GfiLogging.GFILogType.Warning, "Unknown request " + target + ":" + message);
+                        break;
+                }
+            });
+            return null;
+        }
     }
 }
