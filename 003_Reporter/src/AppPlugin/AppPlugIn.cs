@@ -25,7 +25,7 @@ namespace AppPlugin
         string[] GetDataParam(AppPlugIn plugin, ScheduleSettings schedule, string connectionString, string databaseType, Filter filter);
     }
 
-    public class AppPlugIn : FrameworkPlugin
+    public partial class AppPlugIn : FrameworkPlugin
     {
         /// <summary>The host's control: the special wizards run on its thread (set by the host).</summary>
         public static UserControl AppCtrl;
@@ -41,7 +41,6 @@ namespace AppPlugin
 
         private readonly ResStrings m_strings = new ResStrings(Config.ModuleStringsFile);
         private UserControl m_browser;
-        private TextBox m_reportFile;
 
         /// <summary>The licence library's key check: 0 for a valid key.</summary>
         [DllImport("modlop.dll", CallingConvention = CallingConvention.StdCall)]
@@ -54,35 +53,25 @@ namespace AppPlugin
         public static string SchedulerPidFile { get { return Path.Combine(Config.InstallFolder, "Scheduler.pid"); } }
 
         /// <summary>
-        /// Builds the plug-in's control: the product name and the file of the last report produced
-        /// (ShowReport). Also takes the database type from the connection string.
+        /// Builds the plug-in's control (it shows the product name) and takes the database type
+        /// from the connection string.
         /// </summary>
         public void CreateBrowserPlugin()
         {
             m_sDatabaseType = GetDatabaseType();
             m_browser = new UserControl();
             m_browser.Dock = DockStyle.Fill;
-            m_reportFile = new TextBox();
-            m_reportFile.ReadOnly = true;
-            m_reportFile.Dock = DockStyle.Top;
             Label title = new Label();
             title.Text = m_plugin.ProductName;
             title.Dock = DockStyle.Top;
             title.Height = 30;
             title.Font = new Font(title.Font, FontStyle.Bold);
-            m_browser.Controls.Add(m_reportFile);
             m_browser.Controls.Add(title);
         }
 
         public UserControl GetPluginControl()
         {
             return m_browser;
-        }
-
-        /// <summary>Shows the path of a produced report in the plug-in's control.</summary>
-        protected void ShowReport(string reportFile)
-        {
-            m_reportFile.Text = reportFile;
         }
 
         /// <summary>

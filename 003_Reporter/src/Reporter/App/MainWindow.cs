@@ -1,9 +1,9 @@
 /*
  * The program's main window and the plug-in's host: loads the plug-in named in Plugins.xml and
  * shows its report tree (reports with their custom reports, favourites, scheduled reports), its
- * control, and the context menu and toolbar the plug-in gives for the selected node. It does what
- * the plug-in asks of its host (IFramework): nodes added, deleted, renamed, and the SendRequest
- * messages.
+ * control, the context menu and toolbar the plug-in gives for the selected node, and the path of
+ * the last report written in its status bar. It does what the plug-in asks of its host
+ * (IFramework): nodes added, deleted, renamed, and the SendRequest messages.
  */
 using System;
 using System.Drawing;
@@ -25,6 +25,7 @@ namespace Reporter.App
         internal readonly TreeView tree = new TreeView();
         internal readonly ToolStrip toolbar = new ToolStrip();
         internal readonly ContextMenuStrip menu = new ContextMenuStrip();
+        internal readonly ToolStripStatusLabel reportFile = new ToolStripStatusLabel();
         internal readonly AppPlugIn plugin;
         private readonly ImageList images = new ImageList();
         private readonly PluginConfig pluginConfig;
@@ -54,8 +55,11 @@ namespace Reporter.App
             UserControl control = ((IPlugin)plugin).PluginControl;
             split.Panel2.Controls.Add(control);
             AppPlugIn.AppCtrl = control;
+            StatusStrip status = new StatusStrip();
+            status.Items.Add(reportFile);
             Controls.Add(split);
             Controls.Add(toolbar);
+            Controls.Add(status);
             LoadTree();
         }
 
@@ -238,7 +242,8 @@ namespace Reporter.App
         /// The plug-in's messages: AddFavoriteReport (plug-in, name, id, image, selected image,
         /// plug-in id), RemoveFavoriteReport (id, plug-in id), RenameNode (id, name),
         /// RefreshNodeBefore/RefreshNodeAfter (around a report run), UpdateToolbar,
-        /// AddNewScheduledReport and RefreshScheduledList (the scheduled reports are read again).
+        /// AddNewScheduledReport and RefreshScheduledList (the scheduled reports are read again),
+        /// ReportReady (path of the report written: shown in the status bar).
         /// </summary>
         public object SendRequest(object sender, string target, string message, bool wait, params object[] param)
         {
@@ -265,6 +270,9 @@ namespace Reporter.App
                         break;
                     case "UpdateToolbar":
                         BuildToolbar();
+                        break;
+                    case "ReportReady":
+                        reportFile.Text = (string)param[0];
                         break;
                     case "AddNewScheduledReport":
                     case "RefreshScheduledList":
