@@ -29,21 +29,25 @@ namespace Reporter.App
         internal readonly AppPlugIn plugin;
         private readonly ImageList images = new ImageList();
         private readonly PluginConfig pluginConfig;
+        private readonly string pluginId;
+        private readonly SplitContainer split = new SplitContainer();
         private TreeNode reports, favorites, scheduled;
 
         public MainWindow()
         {
             XmlDocument plugins = new XmlDocument();
             plugins.Load(Config.PluginsFile);
-            pluginConfig = new PluginConfig(((XmlElement)plugins.SelectSingleNode("Plugins/plugin")).GetAttribute("id"));
-            Text = "Reporter - " + pluginConfig.ProductName;
+            pluginId = ((XmlElement)plugins.SelectSingleNode("Plugins/plugin")).GetAttribute("id");
+            pluginConfig = new PluginConfig(pluginId);
+            ResStrings strings = new ResStrings(Config.ModuleStringsFile);
+            strings.SetModule("LoadReport");
+            Text = strings.GetString("IDS_RepCenter");
             Size = new Size(900, 600);
 
             plugin = (AppPlugIn)Activator.CreateInstance(Assembly.LoadFrom(pluginConfig.AssemblyFile).GetType(pluginConfig.TypeName, true));
             plugin._Framework = this;
             ((IPlugin)plugin).Initialize();
 
-            SplitContainer split = new SplitContainer();
             split.Dock = DockStyle.Fill;
             split.SplitterDistance = 320;
             tree.Dock = DockStyle.Fill;
@@ -52,9 +56,6 @@ namespace Reporter.App
             tree.AfterSelect += delegate { SelectItem(); BuildToolbar(); };
             tree.NodeMouseClick += TreeNodeMouseClick;
             split.Panel1.Controls.Add(tree);
-            UserControl control = ((IPlugin)plugin).PluginControl;
-            split.Panel2.Controls.Add(control);
-            AppPlugIn.AppCtrl = control;
             StatusStrip status = new StatusStrip();
             status.Items.Add(reportFile);
             Controls.Add(split);
@@ -63,13 +64,22 @@ namespace Reporter.App
             LoadTree();
         }
 
+        /// <summary>The plug-in's control, asked for once the window opens (the plug-in may show a notice over it).</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            UserControl control = ((IPlugin)plugin).PluginControl;
+            split.Panel2.Controls.Add(control);
+            AppPlugIn.AppCtrl = control;
+        }
+
         private void LoadTree()
         {
-            reports = AddNode(tree.Nodes, "Reports", "Reports", PluginIcon("Reports.bmp"));
-            favorites = AddNode(tree.Nodes, "Favorites", "Favourites", PluginIcon("Favorites.bmp"));
-            scheduled = AddNode(tree.Nodes, "ScheduledReports", "Scheduled reports", PluginIcon("Scheduled.bmp"));
+            reports = AddNode(tree.Nodes, pluginId, pluginConfig.ProductName, PluginIcon("plugin.bmp"));
+            favorites = AddNode(tree.Nodes, "Favorites", "Favourites", PluginIcon("report.bmp"));
+            scheduled = AddNode(tree.Nodes, "ScheduledReports", "Scheduled reports", "report.bmp");
 
-            // Reports: the config's tools, under their parent tool when it is listed before them.
+            // Reports: the config's tools, under their parent (the plug-in's node or a tool listed before them).
             Framework config = new Framework();
             config.SetXMLFileName(pluginConfig.PluginConfigFile);
             XmlDocument doc = new XmlDocument();
@@ -112,7 +122,7 @@ namespace Reporter.App
             framework.SetXMLFileName(Config.ScheduledReportsFile);
             ScheduleSettings schedules = framework.ScheduleReports;
             for (bool found = schedules.MoveFirstReport(); found; found = schedules.MoveNextReport())
-                AddNode(scheduled.Nodes, schedules.GetProperty("id"), schedules.GetProperty("description"), scheduled.ImageKey);
+                AddNode(scheduled.Nodes, schedules.GetProperty("id"), schedules.GetProperty("name"), scheduled.ImageKey);
             scheduled.Expand();
         }
 
