@@ -1,0 +1,274 @@
+/*
+ * The XML framework over the shipped files: filters by tab, condition rows, new and removed
+ * custom reports, schedules, SQL per database type, strings, settings and the named mutex.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using LNSSPlugIn;
+using reporterCRMI;
+using Tests.Support;
+using Xunit;
+
+namespace Tests.Framework
+{
+    public class FrameworkTests
+    {
+        const string T01 = "repPlugInLNSS[T01]_VulnerabilitiesByHost";
+
+        static PluginConfig Plugin() { return new PluginConfig("mainPluginLNSS8Id"); }
+
+        static FilterFramework Data()
+        {
+            reporterCRMI.Framework framework = new reporterCRMI.Framework();
+            framework.SetXMLFileName(Plugin().PluginDataFile);
+            return framework.LNSSData;
+        }
+
+        static ScheduleSettings Schedules()
+        {
+            reporterCRMI.Framework framework = new reporterCRMI.Framework();
+            framework.SetXMLFileName(Config.ScheduledReportsFile);
+            return framework.ScheduleReports;
+        }
+
+        static ReportParamsClass Params() { return new ReportParamsClass(Plugin(), new ResStrings(Config.ModuleStringsFile)); }
+
+        [Fact]
+        public void CoverPageTakesTabPropertiesFilterPropertiesAndConditionRows()
+        {
+            TestHome.Fresh();
+            Filter filter = Data().FindFilter("filterPlugInLNSS2");
+
+            string[,] p = Params().GetParametersValues(filter, "LNSS7_Last7Days");
+
+            Assert.Equal("Web server ports", p[0, 1]);
+            Assert.Equal("Hosts listening on port 80 or 443 in the last scan.", p[1, 1]);
+            Assert.Equal("( Port is 80 OR Port is 443 )", p[2, 1]);
+            Assert.Equal("True", p[6, 1]);
+            Assert.Equal("Host name - Descending, Port - Ascending", p[7, 1]);
+            Assert.Equal("20", p[9, 1]);
+            filter.SelectTab("tabGeneral");
+            Assert.Equal("", filter.GetProperty("description", true));
+            Assert.Equal("", filter.GetProperty("reportTitle", false));
+            filter.SelectTab("tabPeriod");
+            Assert.False(filter.MoveFirstQuery());
+        }
+
+        [Fact]
+        public void ShippedReportsReachEachKind()
+        {
+            TestHome.Fresh();
+            FilterFramework data = Data();
+            Func<string, Filter> report = id => { data.MoveToTool(id); return data.GetDefaultFilter(); };
+
+            Assert.Equal("[Scans].[Profile]='Full Scan'  AND [Scans].[ScanTarget]='Servers'",
+                ReportParamsClass.GetProfileTargetSelection(report("repPlugInLNSS[T04]_ScansByProfile")));
+            Filter standard = report("repPlugInLNSS[T05]_ChangesAgainstStandard");
+            Assert.True(ReportParamsClass.FilterHasCompare(standard));
+            Assert.Equal("[Scans].[Profile]='Full Scan' ", ReportParamsClass.GetProfileTargetSelection(standard));
+            Filter compare = report("repPlugInLNSS[T28]_NetworkComputerCompare");
+            Assert.True(ReportParamsClass.FilterHasCompare(compare));
+            Assert.Equal("", compare.GetProperty("standard", true));
+            Assert.False(ReportParamsClass.FilterHasCompare(report(T01)));
+            Assert.Equal("[Deployments].[DeployedOn]", report("repPlugInLNSS[T30]_DeploymentsByDate").GetProperty("alternativeDateField", false));
+            Assert.Equal("10", Params().GetParametersValues(report("repPlugInLNSS[T02]_TopVulnerableHosts"), "LNSS7_Last7Days")[9, 1]);
+        }
+
+        [Fact]
+        public void AddFilterCopiesTheDefaultUnderANewIdThatSurvivesSaveAndReload()
+        {
+            TestHome.Fresh();
+            string file = Plugin().PluginDataFile;
+            FilterFramework data = Data();
+            data.MoveToTool(T01);
+
+            Filter added = data.AddFilter("Mine");
+            string id = added.GetProperty("id", false);
+            added.SaveFilters(file);
+
+            Assert.StartsWith("filterPlugInLNSS", id);
+            Assert.DoesNotContain(id, new[] { "filterPlugInLNSS1", "filterPlugInLNSS2", "filterPlugInLNSS3" });
+            data = Data();
+            data.MoveToTool("fav" + id);
+            Assert.Equal(T01, data.GetParentID());
+            Filter reloaded = data.FindFilter(id);
+            Assert.Equal("Mine", reloaded.GetProperty("name", false));
+            Assert.Equal("T01", reloaded.GetProperty("queryId", false));
+            reloaded.SelectTab("tabGeneral");
+            Assert.Equal("Vulnerabilities by host", reloaded.GetProperty("reportTitle", true));
+            string second = data.AddFilter("Other").GetProperty("id", false);
+            Assert.NotEqual(id, second);
+            Assert.StartsWith("filterPlugInLNSS", second);
+        }
+
+        [Fact]
+        public void RemoveFilterDropsOnlyThatCustomReport()
+        {
+            TestHome.Fresh();
+            FilterFramework data = Data();
+            data.MoveToTool("filterPlugInLNSS1");
+
+            data.RemoveFilter("filterPlugInLNSS1");
+            data.SaveFilters(Plugin().PluginDataFile);
+
+            data = Data();
+            Assert.Null(data.FindFilter("filterPlugInLNSS1"));
+            Assert.NotNull(data.FindFilter("filterPlugInLNSS2"));
+            data.MoveToTool(T01);
+            Assert.NotNull(data.GetDefaultFilter());
+        }
+
+        [Fact]
+        public void RemovingSchedulesWhileIteratingRemovesConsecutiveMatches()
+        {
+            TestHome.Fresh();
+            string parent = "filterPlugInLNSS1";
+            File.WriteAllText(Config.ScheduledReportsFile, "<Configuration><Reports>"
+                + "<report id='a' parentID='" + T01 + "'/><report id='b' parentID='" + parent + "'/><report id='c' parentID='" + parent + "'/>"
+                + "<report id='d' parentID='" + T01 + "'/><report id='e' parentID='" + parent + "'/></Reports></Configuration>");
+            ScheduleSettings schedules = Schedules();
+
+            // The loop of PlugInClass.DeleteReportThread.
+            bool foundOne = schedules.MoveFirstReport();
+            while (foundOne)
+            {
+                if (schedules.GetProperty("parentID") == parent)
+                {
+                    schedules.RemoveReport(schedules.GetProperty("id"));
+                    foundOne = schedules.GetCurrentReport();
+                }
+                else
+                    foundOne = schedules.MoveNextReport();
+            }
+            schedules.SaveConfigFile(Config.ScheduledReportsFile);
+
+            List<string> left = new List<string>();
+            schedules = Schedules();
+            for (bool more = schedules.MoveFirstReport(); more; more = schedules.MoveNextReport())
+                left.Add(schedules.GetProperty("id"));
+            Assert.Equal(new[] { "a", "d" }, left);
+        }
+
+        [Fact]
+        public void CreateScheduledReportNodeAppendsAFreshIdAndSavesItsTabs()
+        {
+            TestHome.Fresh();
+            ScheduleSettings schedules = Schedules();
+
+            schedules.CreateScheduledReportNode();
+            string id = schedules.GetProperty("id");
+            Assert.True(schedules.MoveToReport(id));
+            schedules.SetProperty("parentID", T01);
+            schedules.SetScheduledWorkingNode("tabGeneral");
+            schedules.SetProperty("profile", "Quick Scan");
+            schedules.SaveConfigFile(Config.ScheduledReportsFile);
+
+            Assert.Equal("sched2", id);
+            schedules = Schedules();
+            Assert.True(schedules.MoveToReport(id));
+            schedules.SetScheduledWorkingNode("tabGeneral");
+            Assert.Equal("Quick Scan", schedules.GetProperty("profile"));
+            Assert.Equal(T01, schedules.GetProperty("parentID"));
+            schedules.CreateScheduledReportNode();
+            Assert.Equal("sched3", schedules.GetProperty("id"));
+        }
+
+        [Fact]
+        public void ScheduleReadsItsOwnPropertiesWhateverTabIsLeftSelected()
+        {
+            TestHome.Fresh();
+            ScheduleSettings schedules = Schedules();
+            Assert.True(schedules.MoveToReport("sched0"));
+
+            string[,] first = Params().GetParametersValues(schedules, "Custom", null);
+            string[,] second = Params().GetParametersValues(schedules, "Custom", null);
+
+            Assert.Equal("Weekly vulnerabilities", first[0, 1]);
+            Assert.Equal("Weekly vulnerabilities", second[0, 1]);
+            Assert.Equal(DateTime.Today.AddDays(-6).ToString(), second[3, 1]);
+        }
+
+        [Fact]
+        public void GetSqlQueryPicksTheTextForTheDatabaseType()
+        {
+            string file = Path.Combine(TestHome.Fresh(), "q.xml");
+            File.WriteAllText(file, "<Queries><query id='Q'><sql databaseType='DB_MSSQLSERVER'>server</sql>"
+                + "<sql databaseType='DB_MSACCESS'>access</sql></query></Queries>");
+            reporterCRMI.Framework framework = new reporterCRMI.Framework();
+            framework.SetXMLFileName(file);
+            FilterFramework queries = framework.SqlQueries;
+
+            Assert.Equal("access", queries.GetSqlQuery("Q", "DB_MSACCESS"));
+            Assert.Equal("server", queries.GetSqlQuery("Q", "DB_MSSQLSERVER"));
+            Assert.Equal("server", queries.GetSqlQuery("Q", "DB_OTHER"));
+            Assert.Null(queries.GetSqlQuery("Missing", "DB_MSACCESS"));
+        }
+
+        [Fact]
+        public void StringsFillArgumentsAndGiveEmptyForAMissingKeyOrModule()
+        {
+            TestHome.Fresh();
+            ResStrings strings = new ResStrings(Config.ModuleStringsFile);
+            strings.SetModule("MessageBoxes");
+
+            Assert.Equal("The database holds 60 IP addresses, but the licence covers only 50.",
+                strings.GetFormatedString("IDS_LicenseIPNumberFailed", "60", "50"));
+            Assert.Equal("", strings.GetString("IDS_Run"));
+            strings.SetModule("NoSuchModule");
+            Assert.Equal("", strings.GetString("IDS_Confirm"));
+            Assert.Throws<FileNotFoundException>(() => new ResStrings(Config.ModuleStringsFile + ".missing"));
+
+            ResStrings plugin = new ResStrings(Plugin().ModuleStringsFile);
+            plugin.SetModule("LoadReportEx");
+            int start = Int32.Parse(plugin.GetString("IDS_PurchaseURLStart"));
+            int count = Int32.Parse(plugin.GetString("IDS_PurchaseURLCount"));
+            Assert.Equal("Purchase a licence", plugin.GetString("IDS_LoadRPError").Substring(start, count));
+        }
+
+        [Fact]
+        public void SettingsFilesGiveTheConnectionNoKeyAndImagePaths()
+        {
+            string home = TestHome.Fresh();
+            PluginConfig plugin = Plugin();
+
+            Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(plugin.PluginFolder, "Reports.db"),
+                new PluginSettings(null, plugin.ConnectionStringFile).ConnectionString);
+            Assert.Equal("", new PluginSettings(null, Path.Combine(home, "missing.txt")).ConnectionString);
+            Assert.Equal("", new Licensing(plugin.LicensingFile).LicenseKey);
+            Assert.Equal("", new Licensing(Path.Combine(home, "missing.xml")).LicenseKey);
+            string image = new PluginImages(plugin.SettingsXMLFile, plugin.ImagesFolder).GetImageFile("TOOLBAR_NEW_CUSTOM");
+            Assert.True(File.Exists(image));
+        }
+
+        [Fact]
+        public void ASecondHolderOfTheNamedMutexWaitsUntilItIsReleased()
+        {
+            MutexClass first = new MutexClass();
+            Assert.Equal(1, first.createMutex(false, "Global\\My.Mutex.Test"));
+            Assert.True(first.waitMutex(500, false));
+            bool whileHeld = true, afterRelease = false;
+            AutoResetEvent released = new AutoResetEvent(false), tried = new AutoResetEvent(false);
+            Thread other = new Thread(() =>
+            {
+                MutexClass second = new MutexClass();
+                second.createMutex(false, "Global\\My.Mutex.Test");
+                whileHeld = second.waitMutex(200, false);
+                tried.Set();
+                released.WaitOne(5000);
+                afterRelease = second.waitMutex(2000, false);
+                if (afterRelease)
+                    second.releaseMutex();
+            });
+            other.Start();
+            tried.WaitOne(5000);
+            first.releaseMutex();
+            released.Set();
+            other.Join(10000);
+
+            Assert.False(whileHeld);
+            Assert.True(afterRelease);
+        }
+    }
+}
