@@ -82,6 +82,7 @@ namespace Tests.Framework
             TestHome.Fresh();
             string file = Plugin().PluginDataFile;
             FilterFramework data = Data();
+            Assert.Equal("", data.GetDefaultFilter().GetProperty("queryId", false));
             data.MoveToTool(T01);
 
             Filter added = data.AddFilter("Mine");
@@ -269,6 +270,19 @@ namespace Tests.Framework
 
             Assert.False(whileHeld);
             Assert.True(afterRelease);
+        }
+
+        [Fact]
+        public void FindDialogFindsAnOpenFormByCaption()
+        {
+            using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
+            {
+                form.Text = "Report Center";
+                form.Show();
+
+                Assert.Equal(form.Handle, new FindDialog("Report Center").Search().Handle);
+                Assert.Equal(IntPtr.Zero, new FindDialog("No such window").Search().Handle);
+            }
         }
     }
 }

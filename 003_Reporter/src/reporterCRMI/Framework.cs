@@ -182,11 +182,11 @@ namespace reporterCRMI
             return Framework.Attribute(tool, "toolId");
         }
 
-        /// <summary>The current report's own settings; null when there is no current tool.</summary>
+        /// <summary>The current report's own settings; with no current report an empty filter
+        /// (the schedule wizards ask it of a framework that no MoveToTool has positioned).</summary>
         public Filter GetDefaultFilter()
         {
-            XmlElement node = Framework.Child(tool, "defaultFilter");
-            return node == null ? null : new Filter(document, node);
+            return new Filter(document, Framework.Child(tool, "defaultFilter"));
         }
 
         /// <summary>The custom report with this id, of any tool; null when there is none.</summary>
