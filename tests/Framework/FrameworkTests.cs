@@ -246,6 +246,7 @@ namespace Tests.Framework
         [Fact]
         public void ASecondHolderOfTheNamedMutexWaitsUntilItIsReleased()
         {
+            TestHome.Fresh();
             MutexClass first = new MutexClass();
             Assert.Equal(1, first.createMutex(false, "Global\\My.Mutex.Test"));
             Assert.True(first.waitMutex(500, false));
@@ -275,6 +276,7 @@ namespace Tests.Framework
         [Fact]
         public void FindDialogFindsAnOpenFormByCaption()
         {
+            TestHome.Fresh();
             using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
             {
                 form.Text = "Report Center";
