@@ -44,7 +44,7 @@ namespace Tests.Framework
             string[,] p = Params().GetParametersValues(filter, "LNSS7_Last7Days");
 
             Assert.Equal("Web server ports", p[0, 1]);
-            Assert.Equal("Hosts listening on port 80 or 443 in the last scan.", p[1, 1]);
+            Assert.Equal("Hosts listening on port 80 or 443 in the last 7 days.", p[1, 1]);
             Assert.Equal("( Port is 80 OR Port is 443 )", p[2, 1]);
             Assert.Equal("True", p[6, 1]);
             Assert.Equal("Host name - Descending, Port - Ascending", p[7, 1]);
@@ -63,11 +63,11 @@ namespace Tests.Framework
             FilterFramework data = Data();
             Func<string, Filter> report = id => { data.MoveToTool(id); return data.GetDefaultFilter(); };
 
-            Assert.Equal("[Scans].[Profile]='Full Scan'  AND [Scans].[ScanTarget]='Servers'",
+            Assert.Equal("[Scans].[Profile]='Full Scan'  AND [Scans].[ScanTarget]='LAB'",
                 ReportParamsClass.GetProfileTargetSelection(report("repPlugInLNSS[T04]_ScansByProfile")));
             Filter standard = report("repPlugInLNSS[T05]_ChangesAgainstStandard");
             Assert.True(ReportParamsClass.FilterHasCompare(standard));
-            Assert.Equal("[Scans].[Profile]='Full Scan' ", ReportParamsClass.GetProfileTargetSelection(standard));
+            Assert.Equal("[Scans].[Profile]='Default' ", ReportParamsClass.GetProfileTargetSelection(standard));
             Filter compare = report("repPlugInLNSS[T28]_NetworkComputerCompare");
             Assert.True(ReportParamsClass.FilterHasCompare(compare));
             Assert.Equal("", compare.GetProperty("standard", true));
@@ -163,14 +163,14 @@ namespace Tests.Framework
             Assert.True(schedules.MoveToReport(id));
             schedules.SetProperty("parentID", T01);
             schedules.SetScheduledWorkingNode("tabGeneral");
-            schedules.SetProperty("profile", "Quick Scan");
+            schedules.SetProperty("profile", "Full Scan");
             schedules.SaveConfigFile(Config.ScheduledReportsFile);
 
             Assert.Equal("sched2", id);
             schedules = Schedules();
             Assert.True(schedules.MoveToReport(id));
             schedules.SetScheduledWorkingNode("tabGeneral");
-            Assert.Equal("Quick Scan", schedules.GetProperty("profile"));
+            Assert.Equal("Full Scan", schedules.GetProperty("profile"));
             Assert.Equal(T01, schedules.GetProperty("parentID"));
             schedules.CreateScheduledReportNode();
             Assert.Equal("sched3", schedules.GetProperty("id"));
