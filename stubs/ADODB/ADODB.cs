@@ -93,22 +93,14 @@ namespace ADODB
             this.owner = owner;
         }
 
+        /// <summary>The field of the current row named index (any case).</summary>
         public Field this[object index]
         {
             get
             {
                 int i;
-                if (index is string)
-                {
-                    if (!owner.columns.TryGetValue((string)index, out i))
-                        throw new COMException("Item cannot be found in the collection corresponding to the requested name or ordinal.", Connection.E_ITEMNOTFOUND);
-                }
-                else
-                {
-                    i = Convert.ToInt32(index);
-                    if (i < 0 || i >= owner.columns.Count)
-                        throw new COMException("Item cannot be found in the collection corresponding to the requested name or ordinal.", Connection.E_ITEMNOTFOUND);
-                }
+                if (!owner.columns.TryGetValue(Convert.ToString(index), out i))
+                    throw new COMException("Item cannot be found in the collection corresponding to the requested name or ordinal.", Connection.E_ITEMNOTFOUND);
                 return new Field(owner, i);
             }
         }
