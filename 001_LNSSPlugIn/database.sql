@@ -156,13 +156,13 @@ INSERT INTO ScanItems(ScanId, CompareType, Item)
 -- Patches deployed a few hours after some scans.
 CREATE TEMP TABLE D(Host, PatchName, Status, FromSession, ToSession);
 INSERT INTO D VALUES
- ('pc-%', 'KB921883', 'Deployed', 103, 103),
+ ('pc-%', 'KB921883', 'Installed', 103, 103),
  ('pc-bob', 'KB921883', 'Failed', 107, 107),
- ('pc-%', 'KB958644', 'Deployed', 109, 109),
- ('srv-%', 'Server 2003 SP1', 'Deployed', 112, 112),
- ('lab-%', 'KB923191', 'Deployed', 105, 105),
+ ('pc-%', 'KB958644', 'Installed', 109, 109),
+ ('srv-%', 'Server 2003 SP1', 'Installed', 112, 112),
+ ('lab-%', 'KB923191', 'Installed', 105, 105),
  ('lab-0_', 'KB923191', 'Pending', 111, 111),
- ('web%', 'Server 2003 SP1', 'Deployed', 104, 104);
+ ('web%', 'Server 2003 SP1', 'Installed', 104, 104);
 INSERT INTO Deployments(ScanId, PatchName, DeployedOn, Status)
     SELECT Scan.ScanId, D.PatchName, Scans.CreatedOn + 0.125, D.Status FROM Scan
     JOIN Scans ON Scans.ScansID = Scan.ScansID
