@@ -7,15 +7,17 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using LNSSPlugIn;
+using reporterCRMI;
 using Xunit;
 
 namespace Tests.Database
 {
     public class DatabaseTests
     {
+        /// <summary>The plug-in's connection string, as the program reads it from its file.</summary>
         private static string ConnectionString(string home)
         {
-            return "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(home, "LNSSPlugIn", "Reports.db");
+            return new PluginSettings(null, new PluginConfig("mainPluginLNSS8Id").ConnectionStringFile).ConnectionString;
         }
 
         private static ADODB.Recordset Open(string home, string sql)
