@@ -3,7 +3,7 @@
  * object handed to each import, which collects the debug messages and the skip flag.
  */
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.Xml;
 using reporterCRMI;
 
@@ -11,20 +11,33 @@ namespace ImpExLibrary
 {
     public interface IImpExp
     {
-        bool ImportCustomReports(ImpexTool tool, PluginConfig plugin, XmlNode product, string parentId);
-        bool ImportFavoriteDefaultReports(ImpexTool tool, PluginConfig plugin, XmlNode product);
-        bool ImportScheduledReports(ImpexTool tool, PluginConfig plugin, XmlNode product);
+        bool ImportCustomReports(ImpexTool impExT, PluginConfig m_plugin, XmlNode m_nodeProduct, string customSep);
+        bool ImportFavoriteDefaultReports(ImpexTool impExT, PluginConfig m_plugin, XmlNode m_nodeProduct);
+        bool ImportScheduledReports(ImpexTool impExT, PluginConfig m_plugin, XmlNode m_nodeProduct);
         bool WasSkippedNode();
-        int GetError(ref string message);
+        int GetError(ref string sExtendedInfo);
     }
 
     public class ImpexTool
     {
+        /// <summary>Set by an import module when it skips a node; stays set for the whole run.</summary>
         public bool wasSkippedNode;
 
-        public void addDebugMessage(int level, string module, string function, string message)
+        /// <summary>The collected debug messages, one line each, in the order they came.</summary>
+        public readonly List<string> DebugMessages = new List<string>();
+
+        public void addDebugMessage(int level, string message, string result, string details)
         {
-            throw new NotImplementedException();
+            string line = message;
+            if (result.Length > 0)
+            {
+                line += " [" + result + "]";
+            }
+            if (details.Length > 0)
+            {
+                line += " " + details;
+            }
+            DebugMessages.Add(line);
         }
     }
 }
