@@ -21,7 +21,7 @@ namespace ESMImpExp
 
         /// <summary>
         /// Semicolon-terminated list of the filter ids already in the data file, for example
-        /// "filter1;filter2;", searched by GetFilterId.
+        /// "filter1;filter2;", searched by GetFilterId and extended with each id it hands out.
         /// </summary>
         string m_sCustomIds;
         /// <summary>
@@ -570,6 +570,7 @@ namespace ESMImpExp
                 //check if exists, if not return currentid
                 if (m_sSchedIds.IndexOf(sSchedId + ";") == -1)
                 {
+                    m_sSchedIds += sSchedId + ";";
                     return sSchedId;
                 }
 
@@ -620,6 +621,7 @@ namespace ESMImpExp
                 //check if exists, if not return currentid
                 if (m_sCustomIds.IndexOf(sFilterId + ";") == -1)
                 {
+                    m_sCustomIds += sFilterId + ";";
                     return sFilterId;
                 }
 
@@ -636,6 +638,7 @@ namespace ESMImpExp
                 // Records the old id with its suffix, joined by the separator, so that
                 // CheckReportId can rebuild the new id for scheduled reports.
                 m_alChangedCustomReps.Add(sFilterIdOld + c_CustomSep + i.ToString());
+                m_sCustomIds += sFilterId + ";";
                 sSuffix = i.ToString();
 
                 return sFilterId;

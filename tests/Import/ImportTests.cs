@@ -97,13 +97,16 @@ namespace Tests.Import
 
             Assert.True(impExp.ImportCustomReports(new ImpexTool(), plugin, Product("<Category name='CustomReports'>"
                 + "<filter id='filterPlugInLNSSNew' name='New' toolId='" + T03 + "'><tabGeneral topCount='5' /></filter>"
-                + "<filter id='filterPlugInLNSS1' name='Clash' toolId='" + T01 + "' /></Category>"), "|"));
+                + "<filter id='filterPlugInLNSS1' name='Clash' toolId='" + T01 + "' />"
+                + "<filter id='filterPlugInLNSS10' name='Ten' toolId='" + T01 + "' /></Category>"), "|"));
 
             XmlElement added = Select(plugin.PluginDataFile, "Configuration/Tools/tool[@toolId='" + T03 + "']/Filters/filter[@id='filterPlugInLNSSNew']");
             Assert.Equal("New", added.GetAttribute("name"));
             Assert.NotNull(added.SelectSingleNode("tabGeneral[@topCount='5']"));
-            Assert.Equal("Clash_0", Select(plugin.PluginDataFile,
-                "Configuration/Tools/tool[@toolId='" + T01 + "']/Filters/filter[@id='filterPlugInLNSS10']").GetAttribute("name"));
+            string renamed = "Configuration/Tools/tool[@toolId='" + T01 + "']/Filters/filter[@id='{0}']";
+            Assert.Equal("Clash_0", Select(plugin.PluginDataFile, String.Format(renamed, "filterPlugInLNSS10")).GetAttribute("name"));
+            // The id handed to the renamed report is taken for the reports after it.
+            Assert.Equal("Ten_0", Select(plugin.PluginDataFile, String.Format(renamed, "filterPlugInLNSS100")).GetAttribute("name"));
             Assert.False(impExp.WasSkippedNode());
         }
 
@@ -130,7 +133,7 @@ namespace Tests.Import
         {
             TestHome.Fresh();
             File.WriteAllText(Config.ScheduledReportsFile, "<Configuration><Reports>"
-                + "<report id='sched0' name='Daily' parentID='" + T01 + "' /><report id='sched1' name='Daily(1)' parentID='" + T01 + "' />"
+                + "<report id='sched1' name='Daily' parentID='" + T01 + "' /><report id='sched2' name='Daily(1)' parentID='" + T01 + "' />"
                 + "</Reports></Configuration>");
 
             Assert.True(new SELMImpExp().ImportScheduledReports(new ImpexTool(), new PluginConfig("mainPluginLNSS8Id"), Product("<Category name='ScheduledReports'>"
@@ -140,7 +143,8 @@ namespace Tests.Import
             schedules.Load(Config.ScheduledReportsFile);
             XmlNodeList reports = schedules.SelectNodes("Configuration/Reports/report");
             Assert.Equal(4, reports.Count);
-            Assert.Equal("sched2", reports[2].Attributes["id"].Value);
+            // sched0 is free and kept, so the clashing sched1 gets the first id free after it.
+            Assert.Equal("sched0", reports[2].Attributes["id"].Value);
             Assert.Equal("Daily(2)", reports[2].Attributes["name"].Value);
             Assert.Equal("sched3", reports[3].Attributes["id"].Value);
             Assert.Equal("Weekly", reports[3].Attributes["name"].Value);
