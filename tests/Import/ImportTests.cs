@@ -75,17 +75,18 @@ namespace Tests.Import
             string output = RunTool(Path.Combine(home, "SampleExport.xml"), out rc);
 
             Assert.Equal(0, rc);
-            Assert.Contains("Importing custom report <Critical vulnerabilities>. [success]", output);
+            Assert.Contains("Importing custom report <Medium severity vulnerabilities>. [success]", output);
             Assert.Contains("GetError: 0", output);
             XmlElement report = Select(plugin.PluginDataFile,
                 "Configuration/Tools/tool[@toolId='" + T01 + "']/Filters/filter[@id='filterPlugInLNSS10']");
-            Assert.Equal("Critical vulnerabilities_0", report.GetAttribute("name"));
+            Assert.Equal("Medium severity vulnerabilities_0", report.GetAttribute("name"));
             Assert.False(report.HasAttribute("toolId"));
-            Assert.NotNull(report.SelectSingleNode("tabGeneral[@reportTitle='Critical']"));
-            Assert.Equal("1", Select(plugin.PluginConfigFile, "Configuration/ToolsTree/tool[@id='" + T03 + "']").GetAttribute("favorite"));
-            XmlElement schedule = Select(Config.ScheduledReportsFile, "Configuration/Reports/report[@name='Weekly critical vulnerabilities']");
+            Assert.NotNull(report.SelectSingleNode("tabGeneral/query[.='Medium']"));
+            Assert.Equal("1", Select(plugin.PluginConfigFile, "Configuration/ToolsTree/tool[@id='repPlugInLNSS[T02]_TopVulnerableHosts']").GetAttribute("favorite"));
+            XmlElement schedule = Select(Config.ScheduledReportsFile, "Configuration/Reports/report[@name='Weekly medium severity vulnerabilities']");
+            Assert.Equal("sched2", schedule.GetAttribute("id"));
             Assert.Equal("filterPlugInLNSS10", schedule.GetAttribute("parentID"));
-            Assert.Equal("Critical vulnerabilities_0", schedule.GetAttribute("reportname"));
+            Assert.Equal("Medium severity vulnerabilities_0", schedule.GetAttribute("reportname"));
         }
 
         [Fact]
