@@ -40,8 +40,9 @@ namespace Reporter.CustomReports
 		{
 			bool schedule = _Data.Type == WizardType.NewScheduleGeneralReport || _Data.Type == WizardType.NewScheduleCustomReport
 				|| _Data.Type == WizardType.EditScheduleReport;
-			lblSummary.Text = String.Format("{0} based on the report :\n\n{1}\n\n{2}\n\nClick Generate to save it.",
-				schedule ? "A scheduled report" : "A custom report", _Data.ReportName, _Data.ReportDescription);
+			lblSummary.Text = String.Format("{0} based on the report :\n\n{1}\n\n{2}\n\nClick {3} to save it.",
+				schedule ? "A scheduled report" : "A custom report", _Data.ReportName, _Data.ReportDescription,
+				_Strings.GetString("IDS_GENERATE"));
 			return 1;
 		}
 

@@ -77,11 +77,17 @@ namespace Reporter.CustomReports
 		}
 
 		/// <summary>
-		/// Reports that compare scans or gather a profile's scans let several past scans be picked.
+		/// Reports that compare scans or gather a profile's scans need several scans: they are
+		/// picked from the past ones or taken from a period, not the latest scan alone (whose page
+		/// sequence keeps neither the profile nor the compare page).
 		/// </summary>
 		public bool MultipleScans
 		{
-			set { rbPastScan.Text = value ? "Scans chosen from the past scans" : "A scan chosen from the past scans"; }
+			set
+			{
+				rbPastScan.Text = value ? "Scans chosen from the past scans" : "A scan chosen from the past scans";
+				rbLatestScan.Enabled = !value;
+			}
 		}
 
 		public ScanType GetScanType()
@@ -107,7 +113,7 @@ namespace Reporter.CustomReports
 				{
 					string useLastScan = LoadValue("tabScanSelection", "useLastScan");
 					if (useLastScan.Length != 0 && Boolean.Parse(useLastScan))
-						rbLatestScan.Checked = true;
+						rbLatestScan.Checked = rbLatestScan.Enabled;
 					else
 						rbPastScan.Checked = true;
 				}
