@@ -98,7 +98,7 @@ namespace Tests.Plugin
             if (!toolbar)
                 window.BuildMenu();
             ToolStripItem item = Find(toolbar ? window.toolbar.Items : window.menu.Items, action);
-            Assert(item != null, action + " not offered for " + nodeId);
+            Assert(item != null, action + " not offered for " + nodeId + ": " + Names(toolbar ? window.toolbar.Items : window.menu.Items));
             item.PerformClick();
         }
 
