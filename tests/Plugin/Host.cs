@@ -15,19 +15,21 @@ using reporterCRMI;
 namespace Tests.Plugin
 {
     /// <summary>
-    /// Every 100 ms each open modal form goes to the test's answer (true: handled); a message box
-    /// it leaves is answered Yes, an evaluation notice OK. Seen: "type: caption: text" of each.
+    /// Every 100 ms: a modal message box is answered Yes, an evaluation notice OK, any other modal
+    /// form goes to the test's answer (not re-entered while it runs). Seen: "type: caption: text"
+    /// of each modal form.
     /// </summary>
     internal sealed class Modals : IDisposable
     {
         private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
         private readonly HashSet<Form> known = new HashSet<Form>();
-        private readonly Func<Form, bool> answer;
+        private readonly Action<Form> answer;
+        private bool answering;
         internal readonly List<string> Seen = new List<string>();
 
-        internal Modals(Func<Form, bool> answer = null)
+        internal Modals(Action<Form> answer = null)
         {
-            this.answer = answer ?? (form => false);
+            this.answer = answer ?? (form => { });
             timer.Interval = 100;
             timer.Tick += delegate { Answer(); };
             timer.Start();
@@ -41,12 +43,22 @@ namespace Tests.Plugin
                     continue;
                 if (known.Add(form))
                     Seen.Add(form.GetType().Name + ": " + form.Text + ": " + MessageText(form));
-                if (answer(form))
-                    continue;
                 if (form.GetType().Name == "MessageBoxForm")
                     form.DialogResult = DialogResult.Yes;
                 else if (form is EvalMessageBox)
                     form.DialogResult = DialogResult.OK;
+                else if (!answering)
+                {
+                    answering = true;
+                    try
+                    {
+                        answer(form);
+                    }
+                    finally
+                    {
+                        answering = false;
+                    }
+                }
             }
         }
 
@@ -75,6 +87,29 @@ namespace Tests.Plugin
             window.Show();
             Application.DoEvents();
             return window;
+        }
+
+        /// <summary>
+        /// Walks a wizard to its end with its Next button: the latest scan, the name when one is
+        /// given, what each other page shows.
+        /// </summary>
+        internal static void Finish(Form wizard, string name)
+        {
+            for (int i = 0; i < 12 && wizard.Visible; i++)
+            {
+                string page = Control(wizard, "panelClient").Controls[0].Name;
+                if (page == "SelectScanPage")
+                    ((RadioButton)Control(wizard, "rbLatestScan")).Checked = true;
+                if (page == "NamePage" && name != null)
+                    Control(wizard, "txtName").Text = name;
+                ((Button)Control(wizard, "buttonNext")).PerformClick();
+                Application.DoEvents();
+            }
+        }
+
+        private static Control Control(Control parent, string name)
+        {
+            return parent.Controls.Find(name, true)[0];
         }
 
         /// <summary>Pumps the test thread's messages until done or the time is up.</summary>

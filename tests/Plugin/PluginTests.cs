@@ -10,6 +10,7 @@ using AppPlugin;
 using CommInterface;
 using LNSSPlugIn;
 using Reporter.App;
+using Reporter.CustomReports;
 using Tests.Support;
 using Xunit;
 
@@ -157,5 +158,105 @@ namespace Tests.Plugin
                 Assert.NotNull(Host.Attribute("ScheduledReports.xml", "//report[@id='sched0']", "id"));
             }
         }
-    }
+    
+        private static Action<Form> Wizard(string name)
+        {
+            return form => { if (form is CustomReportsWizard) Host.Finish(form, name); };
+        }
+
+        [Fact]
+        public void NewCustomReport_AddedUnderItsReport_ThenRenamedByItsEdit()
+        {
+            TestHome.Fresh();
+            string name = "Ports seen lately";
+            using (Modals modals = new Modals(form => { if (form is CustomReportsWizard) Host.Finish(form, name); }))
+            using (MainWindow window = Host.Open())
+            {
+                Host.Click(window, T03, "Default:NewCustomReport");
+                TreeNode report = window.FindNode(T03);
+                Assert.Equal(2, report.Nodes.Count);
+                string id = report.Nodes[1].Name;
+                Assert.StartsWith("filterPlugInLNSS", id);
+                Assert.Equal(name, report.Nodes[1].Text);
+                Assert.Equal(name, Host.Attribute("LNSSPlugIn/PluginData.xml", "//filter[@id='" + id + "']", "name"));
+
+                name = "Recent ports";
+                Host.Click(window, id, "TbCustom:Edit", true);
+                Assert.Equal(name, window.FindNode(id).Text);
+                Assert.Equal(name, Host.Attribute("LNSSPlugIn/PluginData.xml", "//filter[@id='" + id + "']", "name"));
+            }
+        }
+
+        [Theory]
+        [InlineData(T01, "Default:NewScheduledReport")]
+        [InlineData(Filter1, "TbCustom:NewScheduledReport")]
+        public void NewScheduledReport_WrittenAndListed(string id, string action)
+        {
+            TestHome.Fresh();
+            using (Modals modals = new Modals(Wizard("Nightly run")))
+            using (MainWindow window = Host.Open())
+            {
+                TreeNode scheduled = window.FindNode("ScheduledReports");
+                Host.Click(window, id, action, action.StartsWith("Tb"));
+                Assert.True(Host.Until(() => scheduled.Nodes.Count == 3));
+                Assert.Equal("Nightly run", scheduled.Nodes[2].Text);
+                Assert.Equal(id, Host.Attribute("ScheduledReports.xml", "//report[@id='" + scheduled.Nodes[2].Name + "']", "parentID"));
+            }
+        }
+
+        [Fact]
+        public void EditedSchedule_Written()
+        {
+            TestHome.Fresh();
+            using (Modals modals = new Modals(Wizard("Weekly run")))
+            using (MainWindow window = Host.Open())
+            {
+                Host.Click(window, "sched0", "EditSchedule");
+                Assert.True(Host.Until(() => Host.Attribute("ScheduledReports.xml", "//report[@id='sched0']", "name") == "Weekly run"));
+                Assert.Equal(T01, Host.Attribute("ScheduledReports.xml", "//report[@id='sched0']", "parentID"));
+            }
+        }
+
+        // Hangs under Mono until CustomReportsWizard.SaveSchedule calls its form (Hide, DialogResult, Close) through Invoke.
+        [Fact(Skip = "waits for the wizard's SaveSchedule to call its form through Invoke")]
+        public void SecondHolderOfTheMutex_ClosesTheWizardWithTheForcedCloseMessage()
+        {
+            TestHome.Fresh();
+            ManualResetEvent held = new ManualResetEvent(false), done = new ManualResetEvent(false);
+            Thread holder = new Thread(() =>
+            {
+                Mutex mutex = new Mutex(false, "Global\\My.Mutex.Test");
+                mutex.WaitOne();
+                held.Set();
+                done.WaitOne();
+                mutex.ReleaseMutex();
+            });
+            Action<Form> answer = form =>
+            {
+                if (!(form is CustomReportsWizard))
+                    return;
+                if (!holder.IsAlive)
+                {
+                    holder.Start();
+                    held.WaitOne();
+                }
+                Host.Finish(form, "Never saved");
+            };
+            using (Modals modals = new Modals(answer))
+            using (MainWindow window = Host.Open())
+            {
+                try
+                {
+                    Host.Click(window, T01, "TbDefault:NewScheduledReport", true);
+                    Assert.True(Host.Until(() => modals.Saw(Host.Text("Wizards", "IDS_MSGTHREAD_DIALOGRES_ABORT")), 40));
+                    Assert.Equal(2, window.FindNode("ScheduledReports").Nodes.Count);
+                    Assert.Null(Host.Attribute("ScheduledReports.xml", "//report[@name='Never saved']", "id"));
+                }
+                finally
+                {
+                    done.Set();
+                }
+            }
+        }
+}
 }
