@@ -42,14 +42,14 @@ namespace Reporter.App
             ResStrings strings = new ResStrings(Config.ModuleStringsFile);
             strings.SetModule("LoadReport");
             Text = strings.GetString("IDS_RepCenter");
-            Size = new Size(900, 600);
+            Size = new Size(1000, 640);
 
             plugin = (AppPlugIn)Activator.CreateInstance(Assembly.LoadFrom(pluginConfig.AssemblyFile).GetType(pluginConfig.TypeName, true));
             plugin._Framework = this;
             ((IPlugin)plugin).Initialize();
 
             split.Dock = DockStyle.Fill;
-            split.SplitterDistance = 320;
+            split.FixedPanel = FixedPanel.Panel1;
             tree.Dock = DockStyle.Fill;
             tree.ImageList = images;
             tree.HideSelection = false;
@@ -68,6 +68,7 @@ namespace Reporter.App
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            split.SplitterDistance = 320;
             UserControl control = ((IPlugin)plugin).PluginControl;
             split.Panel2.Controls.Add(control);
             AppPlugIn.AppCtrl = control;
