@@ -6,7 +6,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Linq;
+using System.Windows.Forms;
 using LNSSPlugIn;
+using Reporter.CustomReports;
 using reporterCRMI;
 using Xunit;
 
@@ -58,6 +61,22 @@ namespace Tests.Database
             Assert.Equal("([Scans].[Session]='112')", ReportParamsClass.GetLastScanSelection(ConnectionString(home)));
             Assert.Equal("108,109,110,111,112", Sessions(home, ReportParamsClass.GetLastDaysSelection(true, "DB_MSACCESS", "[Scans].[CreatedOn]")));
             Assert.Equal("103,104,105,106,107,108,109,110,111,112", Sessions(home, ReportParamsClass.GetLastDaysSelection(false, "DB_MSACCESS", "[Scans].[CreatedOn]")));
+        }
+
+        [Fact]
+        public void ScanPropsPageListsTheProfilesAndTheTargetsOfTheChosenProfile()
+        {
+            string home = Support.TestHome.Fresh();
+            ScanPropsPage page = new ScanPropsPage();
+            page.Data = new WizardData(WizardType.NewReport);
+            page.Data.DatabaseConnectionString = ConnectionString(home);
+            Assert.Equal(1, page.InitializePage());
+
+            ComboBox profiles = (ComboBox)typeof(ScanPropsPage).GetField("cmbProfiles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
+            CheckedListBox targets = (CheckedListBox)typeof(ScanPropsPage).GetField("chklbTargets", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
+            Assert.Equal(new[] { "Default", "Full Scan" }, profiles.Items.Cast<string>().OrderBy(p => p).ToArray());
+            profiles.SelectedIndex = profiles.Items.IndexOf("Full Scan");
+            Assert.Equal(new[] { "LAB", "web01.example.test" }, targets.Items.Cast<string>().OrderBy(t => t).ToArray());
         }
 
         [Fact]
