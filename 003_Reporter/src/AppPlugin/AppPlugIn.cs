@@ -21,7 +21,7 @@ namespace AppPlugin
         string[] GetDataParam(AppPlugIn plugin, ScheduleSettings schedule, string connectionString, string databaseType, Filter filter);
     }
 
-    public class AppPlugIn : FrameworkPlugin
+    public partial class AppPlugIn : FrameworkPlugin
     {
         public static UserControl AppCtrl;
         protected bool m_bLoading;
@@ -43,7 +43,6 @@ namespace AppPlugin
         public void RenameNodeOnly(string name) { throw new NotImplementedException(); }
         public bool GetValidLicenseKey() { throw new NotImplementedException(); }
         public bool IsSchedulingServiceRunning() { throw new NotImplementedException(); }
-        public void LoadReport(string id, string runCondition) { throw new NotImplementedException(); }
 
         public virtual int EditScheduledDefaultReportSettings(string scheduleId) { throw new NotImplementedException(); }
         public virtual Bitmap GetIcon(string imageIndex) { throw new NotImplementedException(); }
