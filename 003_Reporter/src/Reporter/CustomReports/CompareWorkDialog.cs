@@ -230,7 +230,7 @@ namespace Reporter.CustomReports
 			// The native library is loaded from the plugin folder, and functionName is its export
 			// name.
 			PluginConfig pluginConfig = new PluginConfig("mainPluginLNSS8Id");
-			string dllName = pluginConfig.PluginFolder + "\\compareOp.Dll";
+			string dllName = System.IO.Path.Combine(pluginConfig.PluginFolder, "compareOp.Dll");
 			string functionName = "CompareScans";
 
 			#region Create Dll on the fly
