@@ -154,12 +154,6 @@ namespace AppPlugin
             }
         }
 
-        public void LoadReport(string id, string runCondition)
-        {
-            GFILog.LogEntry(GFILogType.Error, "LoadReport is not written yet (" + id + ", " + runCondition + ")");
-            throw new NotImplementedException("LoadReport");
-        }
-
         public virtual int EditScheduledDefaultReportSettings(string scheduleId) { return -1; }
         public virtual Bitmap GetIcon(string imageIndex) { return null; }
         public virtual string[] GetInstantParamList(string runCondition, string connectionString, string databaseType, UserControl appCtrl) { return null; }
