@@ -218,7 +218,7 @@ namespace Tests.Plugin
         }
 
         // Hangs under Mono until CustomReportsWizard.SaveSchedule calls its form (Hide, DialogResult, Close) through Invoke.
-        [Fact(Skip = "waits for the wizard's SaveSchedule to call its form through Invoke")]
+        [Fact]
         public void SecondHolderOfTheMutex_ClosesTheWizardWithTheForcedCloseMessage()
         {
             TestHome.Fresh();

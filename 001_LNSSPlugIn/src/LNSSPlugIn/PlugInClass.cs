@@ -1769,8 +1769,8 @@ namespace LNSSPlugIn
 
         /// <summary>
         /// After confirmation, clears the favourite flag in the config XML for favrep ids, or in
-        /// the data XML otherwise, and asks the host to remove the node. FindTool and FindFilter get
-        /// the id without its fav prefix; the host gets the favourite node's own id.
+        /// the data XML otherwise, and asks the host to remove the node. The id passed to FindTool,
+        /// FindFilter and the host keeps its fav prefix.
         /// </summary>
         public void EventOnAction_RemoveFavoriteReport(object sender)
         {
@@ -1784,7 +1784,7 @@ namespace LNSSPlugIn
                     {
                         reporterCRMI.Framework crmi = new reporterCRMI.Framework();
                         crmi.SetXMLFileName(m_sConfigFile);
-                        FxTool curTool = crmi.MainTool.FindTool(m_strItemId.Remove(0, 3));
+                        FxTool curTool = crmi.MainTool.FindTool(m_strItemId);
                         curTool.SetProperty("favorite", "0");
                         curTool.SaveConfig(m_sConfigFile);
                     }
@@ -1794,8 +1794,8 @@ namespace LNSSPlugIn
                         crmi.SetXMLFileName(m_sDataFile);
 
                         FilterFramework filterFramework = crmi.LNSSData;
-                        filterFramework.MoveToTool(m_strItemId.Remove(0, 3));
-                        Filter filter = filterFramework.FindFilter(m_strItemId.Remove(0, 3));
+                        filterFramework.MoveToTool(m_strItemId);
+                        Filter filter = filterFramework.FindFilter(m_strItemId);
 
                         filter.SetProperty("favorite", false, "0");
                         filter.SaveFilters(m_sDataFile);

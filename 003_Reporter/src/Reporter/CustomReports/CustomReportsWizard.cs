@@ -1274,15 +1274,15 @@ namespace Reporter.CustomReports
 					// After the first failed wait the wizard form is hidden, leaving only the
 					// progress dialog on screen.
 					if( i == 0 )
-						this.Hide();
+						this.Invoke(new MethodInvoker(this.Hide));
 				}				
 				if( !haveMutex )
 				{
 					GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Aborting synchronization process, wizard not saved ...");
 					// Abort is kept by buttonNext's result check instead of being turned into OK
 					// or Retry.
-					this.DialogResult = DialogResult.Abort;
-					Close();
+					this.Invoke(new MethodInvoker(delegate { this.DialogResult = DialogResult.Abort; }));
+					this.Invoke(new MethodInvoker(Close));
 					return;
 				}
 				
