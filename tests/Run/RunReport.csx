@@ -1,0 +1,23 @@
+// A report run behind the licence check (which refuses here: no licence key ships), as the main
+// window's Run makes it once the check has passed: the plug-in's LoadReport. Prints the path of
+// the HTML report written (the host's "ReportReady"). A run that opens a wizard needs a display
+// you can click on. Usage (from the repository, on a copy of out/):
+//   cp -r out /tmp/reporter && REPORTER_HOME=/tmp/reporter DISPLAY=:99 csharp -r:System.Windows.Forms \
+//     -r:/tmp/reporter/Reporter.exe -r:/tmp/reporter/LNSSPlugIn.dll -s tests/Run/RunReport.csx \
+//     "repPlugInLNSS[T01]_VulnerabilitiesByHost" LNSS7_Last7Days
+class Host : CommInterface.IFramework
+{
+    public void AddSubnodes(CommInterface.IPlugin plugin, string parentId, string pluginId, string name, string id, string image, string selectedImage, bool hasChildren, bool expand) { }
+    public void DeleteNode(string id) { }
+    public object SendRequest(object sender, string target, string message, bool wait, params object[] param)
+    {
+        if (message == "ReportReady")
+            System.Console.WriteLine(param[0]);
+        return null;
+    }
+}
+AppPlugin.AppPlugIn.AppCtrl = new System.Windows.Forms.UserControl();
+AppPlugin.AppPlugIn.AppCtrl.CreateControl();
+var plugin = new LNSSPlugIn.PlugInClass();
+plugin._Framework = new Host();
+plugin.LoadReport(Args[0], Args[1]);
