@@ -34,18 +34,11 @@ namespace AppPlugin
                 }
 
                 // Read after the plug-in's wizards, which save what they were given to the data file.
-                Framework data = new Framework();
-                data.SetXMLFileName(m_sDataFile);
-                FilterFramework filters = data.LNSSData;
-                filters.MoveToTool(id);
-                IEntityPlugin reportParams = GetReportParams();
-                Filter filter;
                 string queryId, reportFile;
+                Filter filter = FindReport(m_plugin, id, out queryId, out reportFile);
+                IEntityPlugin reportParams = GetReportParams();
                 if (id.StartsWith("filter"))
                 {
-                    filter = filters.FindFilter(id);
-                    queryId = filter.GetProperty("queryId", false);
-                    reportFile = filter.GetProperty("reportFile", false);
                     string[] own = reportParams.GetDataParam(this, filter);
                     if (own == null)
                     {
@@ -53,15 +46,6 @@ namespace AppPlugin
                         return;
                     }
                     conditions = JoinConditions(conditions, own);
-                }
-                else
-                {
-                    filter = filters.GetDefaultFilter();
-                    Framework config = new Framework();
-                    config.SetXMLFileName(m_sConfigFile);
-                    FxTool tool = config.MainTool.FindTool(id);
-                    queryId = tool.GetProperty("queryId");
-                    reportFile = tool.GetProperty("reportFile");
                 }
 
                 string path = RunReport(this, queryId, reportFile, conditions, reportParams.GetParametersValues(filter, runCondition));
@@ -72,6 +56,31 @@ namespace AppPlugin
             {
                 GFILog.LogEntry(GFILogType.Error, "LoadReport " + id + ": " + ex);
             }
+        }
+
+        /// <summary>
+        /// The filter, query id and report file of a report ("rep...": its default filter and its
+        /// config entry) or of a custom report ("filter...": its own).
+        /// </summary>
+        public static Filter FindReport(PluginConfig plugin, string id, out string queryId, out string reportFile)
+        {
+            Framework data = new Framework();
+            data.SetXMLFileName(plugin.PluginDataFile);
+            FilterFramework filters = data.LNSSData;
+            filters.MoveToTool(id);
+            if (id.StartsWith("filter"))
+            {
+                Filter filter = filters.FindFilter(id);
+                queryId = filter.GetProperty("queryId", false);
+                reportFile = filter.GetProperty("reportFile", false);
+                return filter;
+            }
+            Framework config = new Framework();
+            config.SetXMLFileName(plugin.PluginConfigFile);
+            FxTool tool = config.MainTool.FindTool(id);
+            queryId = tool.GetProperty("queryId");
+            reportFile = tool.GetProperty("reportFile");
+            return filters.GetDefaultFilter();
         }
 
         /// <summary>

@@ -5,6 +5,8 @@
  *   Reporter.exe schedule <id>    prints the path of the written HTML report
  */
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using AppPlugin;
 using reporterCRMI;
@@ -15,6 +17,8 @@ namespace Reporter.App
     {
         public static int Run(string scheduleId)
         {
+            // While it runs, the scheduling service is seen as running (AppPlugIn.IsSchedulingServiceRunning).
+            File.WriteAllText(AppPlugIn.SchedulerPidFile, Process.GetCurrentProcess().Id.ToString());
             try
             {
                 Framework scheduleFile = new Framework();
@@ -31,27 +35,8 @@ namespace Reporter.App
                 AppPlugIn plugin = (AppPlugIn)Assembly.LoadFrom(pluginConfig.AssemblyFile).CreateInstance(pluginConfig.TypeName);
 
                 // The parent report's filter: a custom report's own, or the report's default one.
-                Framework data = new Framework();
-                data.SetXMLFileName(pluginConfig.PluginDataFile);
-                FilterFramework filters = data.LNSSData;
-                filters.MoveToTool(parentId);
-                Filter filter;
                 string queryId, reportFile;
-                if (parentId.StartsWith("filter"))
-                {
-                    filter = filters.FindFilter(parentId);
-                    queryId = filter.GetProperty("queryId", false);
-                    reportFile = filter.GetProperty("reportFile", false);
-                }
-                else
-                {
-                    filter = filters.GetDefaultFilter();
-                    Framework config = new Framework();
-                    config.SetXMLFileName(pluginConfig.PluginConfigFile);
-                    FxTool tool = config.MainTool.FindTool(parentId);
-                    queryId = tool.GetProperty("queryId");
-                    reportFile = tool.GetProperty("reportFile");
-                }
+                Filter filter = AppPlugIn.FindReport(pluginConfig, parentId, out queryId, out reportFile);
 
                 IEntityPlugin reportParams = plugin.GetReportParams();
                 string[] conditions = reportParams.GetDataParam(plugin, schedule, plugin.GetConnectionString(), plugin.GetDatabaseType(), filter);
@@ -68,6 +53,10 @@ namespace Reporter.App
             {
                 Console.Error.WriteLine(ex);
                 return 1;
+            }
+            finally
+            {
+                File.Delete(AppPlugIn.SchedulerPidFile);
             }
         }
     }
