@@ -5,6 +5,9 @@
 //   cp -r out /tmp/reporter && REPORTER_HOME=/tmp/reporter DISPLAY=:99 csharp -r:System.Windows.Forms \
 //     -r:/tmp/reporter/Reporter.exe -r:/tmp/reporter/LNSSPlugIn.dll -s tests/Run/RunReport.csx \
 //     "repPlugInLNSS[T01]_VulnerabilitiesByHost" LNSS7_Last7Days
+// The wizards' resources name System.Resources.Extensions 4.0.0.0; Reporter.exe.config redirects
+// that to the shipped version, the script shell does not.
+System.AppDomain.CurrentDomain.AssemblyResolve += (s, e) => e.Name.StartsWith("System.Resources.Extensions,") ? System.Reflection.Assembly.LoadFrom(System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("REPORTER_HOME"), "System.Resources.Extensions.dll")) : null;
 class Host : CommInterface.IFramework
 {
     public void AddSubnodes(CommInterface.IPlugin plugin, string parentId, string pluginId, string name, string id, string image, string selectedImage, bool hasChildren, bool expand) { }
