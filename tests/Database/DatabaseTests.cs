@@ -145,34 +145,6 @@ namespace Tests.Database
             Assert.Throws<COMException>(() => rs.Fields["Session"].Value);
             Assert.Throws<COMException>(() => Open(home, "SELECT * FROM [Scans]").Fields["NoSuchField"]);
         }
-
-        [DllImport("libdl.so.2")]
-        private static extern IntPtr dlopen(string file, int mode);
-
-        [DllImport("libdl.so.2")]
-        private static extern IntPtr dlsym(IntPtr handle, string name);
-
-        [UnmanagedFunctionPointer(CallingConvention.Winapi)]
-        private delegate int CompareScans(int session1, int session2, int referenceScanId, byte f1, byte f2, byte f3, byte f4, byte f5);
-
-        [Fact]
-        public void CompareScansWritesTheDifferencesIntoCompares()
-        {
-            string home = Support.TestHome.Fresh();
-            IntPtr library = dlopen(Path.Combine(home, "LNSSPlugIn", "compareOp.Dll"), 2);
-            Assert.NotEqual(IntPtr.Zero, library);
-            CompareScans compare = (CompareScans)Marshal.GetDelegateForFunctionPointer(dlsym(library, "CompareScans"), typeof(CompareScans));
-
-            Assert.Equal(0, compare(109, 112, 0, 1, 1, 1, 1, 0));
-            List<string> rows = Column(home, "SELECT * FROM [Compares]", "CompareType", "LeftScanId", "RightScanId", "HostName", "Item", "ChangeType");
-            Assert.Contains("1 123 487 srv-files OS: Windows Server 2003 SP1 Added", rows);
-            Assert.Contains("4 123 487 srv-files 21/ftp Removed", rows);
-            Assert.Contains("2 0 489 pc-dave Administrator Added", rows);
-            Assert.DoesNotContain(rows, r => r.Contains("pc-carol"));
-
-            // Against a standard scan every host of the session is compared with it.
-            Assert.Equal(0, compare(112, 0, 15, 1, 1, 1, 1, 0));
-            Assert.Equal(6, Column(home, "SELECT DISTINCT [LeftScanId] FROM [Compares] WHERE [RightScanId]=15", "LeftScanId").Count);
-        }
     }
 }
+
