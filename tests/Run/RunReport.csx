@@ -2,7 +2,7 @@
 // window's Run makes it once the check has passed: the plug-in's LoadReport. Prints the path of
 // the HTML report written (the host's "ReportReady"). A run that opens a wizard needs a display
 // you can click on. Usage (from the repository, on a copy of out/):
-//   cp -r out /tmp/reporter && REPORTER_HOME=/tmp/reporter DISPLAY=:99 csharp -r:System.Windows.Forms \
+//   rm -rf /tmp/reporter && cp -r out /tmp/reporter && REPORTER_HOME=/tmp/reporter DISPLAY=:99 csharp -r:System.Windows.Forms \
 //     -r:/tmp/reporter/Reporter.exe -r:/tmp/reporter/LNSSPlugIn.dll -s tests/Run/RunReport.csx \
 //     "repPlugInLNSS[T01]_VulnerabilitiesByHost" LNSS7_Last7Days
 // The wizards' resources name System.Resources.Extensions 4.0.0.0; Reporter.exe.config redirects
