@@ -81,35 +81,28 @@ namespace Reporter.App
             scheduled = AddNode(tree.Nodes, "ScheduledReports", "Scheduled reports", "report.bmp");
 
             // Reports: the config's tools, under their parent (the plug-in's node or a tool listed before them).
-            Framework config = new Framework();
-            config.SetXMLFileName(pluginConfig.PluginConfigFile);
             XmlDocument doc = new XmlDocument();
             doc.Load(pluginConfig.PluginConfigFile);
-            foreach (XmlElement element in doc.SelectNodes("Configuration/ToolsTree/tool"))
+            foreach (XmlElement tool in doc.SelectNodes("Configuration/ToolsTree/tool"))
             {
-                FxTool tool = config.MainTool.FindTool(element.GetAttribute("id"));
-                TreeNode parent = FindNode(tool.GetProperty("parentId")) ?? reports;
-                string image = ImageFile(tool.GetProperty("imageIndex"));
-                AddNode(parent.Nodes, element.GetAttribute("id"), tool.GetProperty("name"), image);
-                if (tool.GetProperty("favorite") == "1")
-                    AddNode(favorites.Nodes, "fav" + element.GetAttribute("id"), tool.GetProperty("name"), image);
+                TreeNode parent = FindNode(tool.GetAttribute("parentId")) ?? reports;
+                string image = ImageFile(tool.GetAttribute("imageIndex"));
+                AddNode(parent.Nodes, tool.GetAttribute("id"), tool.GetAttribute("name"), image);
+                if (tool.GetAttribute("favorite") == "1")
+                    AddNode(favorites.Nodes, "fav" + tool.GetAttribute("id"), tool.GetAttribute("name"), image);
             }
 
             // Custom reports: the data file's filters, under their report.
-            Framework data = new Framework();
-            data.SetXMLFileName(pluginConfig.PluginDataFile);
             doc.Load(pluginConfig.PluginDataFile);
-            foreach (XmlElement element in doc.SelectNodes("Configuration/Tools/tool/Filters/filter"))
+            foreach (XmlElement filter in doc.SelectNodes("Configuration/Tools/tool/Filters/filter"))
             {
-                string id = element.GetAttribute("id");
-                TreeNode report = FindNode(((XmlElement)element.ParentNode.ParentNode).GetAttribute("toolId"));
+                string id = filter.GetAttribute("id");
+                TreeNode report = FindNode(((XmlElement)filter.ParentNode.ParentNode).GetAttribute("toolId"));
                 if (!id.StartsWith("filter") || report == null)
                     continue;
-                data.LNSSData.MoveToTool(report.Name);
-                Filter filter = data.LNSSData.FindFilter(id);
-                AddNode(report.Nodes, id, filter.GetProperty("name", false), report.ImageKey);
-                if (filter.GetProperty("favorite", false) == "1")
-                    AddNode(favorites.Nodes, "fav" + id, filter.GetProperty("name", false), report.ImageKey);
+                AddNode(report.Nodes, id, filter.GetAttribute("name"), report.ImageKey);
+                if (filter.GetAttribute("favorite") == "1")
+                    AddNode(favorites.Nodes, "fav" + id, filter.GetAttribute("name"), report.ImageKey);
             }
             LoadSchedules();
             reports.Expand();
