@@ -33,7 +33,6 @@ namespace ADODB
             SqliteFunction.RegisterFunction(typeof(AccessInt));
             SqliteFunction.RegisterFunction(typeof(AccessDatePart));
             SqliteFunction.RegisterFunction(typeof(AccessCDbl));
-            SqliteFunction.RegisterFunction(typeof(SqlFloor));
             SqliteFunction.RegisterFunction(typeof(JetLike));
         }
 
@@ -232,18 +231,6 @@ namespace ADODB
     /// <summary>Access Int(x): the largest whole number not above x.</summary>
     [SqliteFunction(Name = "int", Arguments = 1, FuncType = FunctionType.Scalar)]
     internal class AccessInt : SqliteFunction
-    {
-        public override object Invoke(object[] args)
-        {
-            if (AccessValues.IsNull(args[0]))
-                return null;
-            return Math.Floor(Convert.ToDouble(args[0], CultureInfo.InvariantCulture));
-        }
-    }
-
-    /// <summary>SQL Server floor(x), used by the other database branch of the same SQL.</summary>
-    [SqliteFunction(Name = "floor", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal class SqlFloor : SqliteFunction
     {
         public override object Invoke(object[] args)
         {
