@@ -21,18 +21,24 @@ namespace LNSSPlugIn
 
         public IntPtr Search()
         {
+            return Search(parentCaption, typeof(ComboBox), selection);
+        }
+
+        /// <summary>The first control of the type (and accessible name, when one is given) on an
+        /// open form with the caption.</summary>
+        internal static IntPtr Search(string caption, Type type, string accessibleName)
+        {
             foreach (Form form in Application.OpenForms)
-                if (form.Text == parentCaption)
+                if (form.Text == caption)
                 {
-                    Control combo = Find(form, typeof(ComboBox), selection);
-                    if (combo != null)
-                        return combo.Handle;
+                    Control control = Find(form, type, accessibleName);
+                    if (control != null)
+                        return control.Handle;
                 }
             return IntPtr.Zero;
         }
 
-        /// <summary>First control of the type (and accessible name, when one is given) under parent.</summary>
-        internal static Control Find(Control parent, Type type, string accessibleName)
+        private static Control Find(Control parent, Type type, string accessibleName)
         {
             foreach (Control child in parent.Controls)
             {
@@ -58,14 +64,7 @@ namespace LNSSPlugIn
 
         public IntPtr Search()
         {
-            foreach (Form form in Application.OpenForms)
-                if (form.Text == caption)
-                {
-                    Control browser = FindCustomCombo.Find(form, typeof(WebBrowser), null);
-                    if (browser != null)
-                        return browser.Handle;
-                }
-            return IntPtr.Zero;
+            return FindCustomCombo.Search(caption, typeof(WebBrowser), null);
         }
     }
 }
