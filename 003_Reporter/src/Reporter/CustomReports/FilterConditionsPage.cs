@@ -173,7 +173,7 @@ namespace Reporter.CustomReports
 		}
 
 		/// <summary>
-		/// Opens EditFilterDialog on a row (null for a new one); true when the user pressed OK.
+		/// Opens EditFilterDialog on a row (null for a new one); the edited row, or null when the user cancelled.
 		/// </summary>
 		private ConditionItem EditCondition(ConditionItem item, bool isFirst)
 		{
