@@ -38,10 +38,7 @@ namespace Renderer
             foreach (XmlElement sub in report.SelectNodes("subreport"))
             {
                 string query = sub.GetAttribute("query");
-                ADODB.ConnectionClass conn = new ADODB.ConnectionClass();
-                conn.Open(plugin.GetConnectionString(), "", "", 0);
-                ADODB.Recordset subRows = new ADODB.Recordset();
-                subRows.Open(plugin.GetSQLForSubReport(query, conditions), conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, 1);
+                ADODB.Recordset subRows = AppPlugIn.OpenRows(plugin, plugin.GetSQLForSubReport(query, conditions));
                 html.Append("<h2>" + Encode(query) + "</h2>\n");
                 Table(html, query, sub.GetAttribute("fields"), subRows);
                 subRows.Close();

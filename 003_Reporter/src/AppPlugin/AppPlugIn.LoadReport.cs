@@ -106,10 +106,7 @@ namespace AppPlugin
         {
             string sql = plugin.GetSqlString(queryId, conditions);
             GFILog.LogEntry(GFILogType.Message, "Report query " + queryId + ": " + sql);
-            ADODB.ConnectionClass conn = new ADODB.ConnectionClass();
-            conn.Open(plugin.GetConnectionString(), "", "", 0);
-            ADODB.Recordset rows = new ADODB.Recordset();
-            rows.Open(sql, conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, 1);
+            ADODB.Recordset rows = OpenRows(plugin, sql);
             try
             {
                 return Renderer.ReportRenderer.Render(plugin, Path.Combine(Path.Combine(plugin.m_plugin.PluginFolder, "Reports"), reportFile), parameters, rows, conditions);
@@ -117,6 +114,23 @@ namespace AppPlugin
             finally
             {
                 rows.Close();
+            }
+        }
+
+        /// <summary>The rows of a query on the plug-in's database; the recordset holds them once opened.</summary>
+        public static ADODB.Recordset OpenRows(AppPlugIn plugin, string sql)
+        {
+            ADODB.ConnectionClass conn = new ADODB.ConnectionClass();
+            conn.Open(plugin.GetConnectionString(), "", "", 0);
+            try
+            {
+                ADODB.Recordset rows = new ADODB.Recordset();
+                rows.Open(sql, conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, 1);
+                return rows;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
     }
