@@ -127,6 +127,25 @@ namespace Tests.Run
             return String.Join(" ", rows.Select(row => session[row["CreatedOn"]]).Distinct().OrderBy(s => s));
         }
 
+        /// <summary>What the action prints, to the console's output and error.</summary>
+        private static string Printed(Action action)
+        {
+            StringWriter printed = new StringWriter();
+            TextWriter output = Console.Out, error = Console.Error;
+            Console.SetOut(printed);
+            Console.SetError(printed);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(output);
+                Console.SetError(error);
+            }
+            return printed.ToString();
+        }
+
         private static List<string[]> Query(string sql, params string[] fields)
         {
             ADODB.ConnectionClass connection = new ADODB.ConnectionClass();
@@ -327,18 +346,11 @@ namespace Tests.Run
                 };
                 foreach (KeyValuePair<string, string[]> schedule in expected)
                 {
-                    StringWriter output = new StringWriter();
-                    TextWriter console = Console.Out;
-                    Console.SetOut(output);
-                    try
-                    {
-                        Assert.Equal(0, ScheduleCommand.Run(schedule.Key));
-                    }
-                    finally
-                    {
-                        Console.SetOut(console);
-                    }
-                    string html = File.ReadAllText(output.ToString().Trim());
+                    // Behind the licence check, as the schedule command runs it once the check has passed.
+                    reporterCRMI.Framework file = new reporterCRMI.Framework();
+                    file.SetXMLFileName(schedules);
+                    Assert.True(file.ScheduleReports.MoveToReport(schedule.Key));
+                    string html = File.ReadAllText(Printed(() => Assert.Equal(0, ScheduleCommand.RunSchedule(file.ScheduleReports, window.plugin))).Trim());
                     Dictionary<string, string> cover = Cover(html);
                     Assert.Equal(schedule.Value.Take(2), new[] { cover["CP_RepTitle"], cover["CP_RepFilters"] });
                     Assert.Equal(DateTime.Today.AddDays(-6).ToString(), cover["CP_DateFrom"]);
@@ -387,13 +399,20 @@ namespace Tests.Run
         }
 
         [Fact]
-        public void RunFromTheMainWindow_EndsAtTheLicenceRefusal()
+        public void RunFromTheMainWindowAndTheScheduleCommand_EndAtTheLicenceRefusal()
         {
             Test(() =>
             {
                 Host.Click(window, T01, "Default:RunForLastScan");
                 Assert.True(Host.Until(() => modals.Saw(Host.Text("MessageBoxes", "IDS_InvalidKey"))));
                 Assert.Equal("", window.reportFile.Text);
+
+                // The command prints the refusal, ends with 1 and writes no report and no Scheduler.pid.
+                int seen = modals.Seen.Count;
+                Assert.Equal(Host.Text("MessageBoxes", "IDS_InvalidKey"), Printed(() => Assert.Equal(1, ScheduleCommand.Run("sched0"))).Trim());
+                Assert.Equal(seen, modals.Seen.Count);
+                Assert.False(Directory.Exists(Path.Combine(Config.InstallFolder, "Reports")));
+                Assert.False(File.Exists(AppPlugin.AppPlugIn.SchedulerPidFile));
             });
         }
     }

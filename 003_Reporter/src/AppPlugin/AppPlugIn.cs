@@ -46,6 +46,12 @@ namespace AppPlugin
         [DllImport("modlop.dll", CallingConvention = CallingConvention.StdCall)]
         private static extern int GetData([MarshalAs(UnmanagedType.LPWStr)] string dataParam);
 
+        [DllImport("modlop.dll", CallingConvention = CallingConvention.StdCall)]
+        private static extern int ProcessData([MarshalAs(UnmanagedType.LPWStr)] string dataParam, out int days);
+
+        [DllImport("modlop.dll", CallingConvention = CallingConvention.StdCall)]
+        private static extern int ProcessDataEx([MarshalAs(UnmanagedType.LPWStr)] string dataParam, out int nEval, out int p_nDays, out int p_nIps, out int p_nEdition);
+
         /// <summary>The program's strings (Strings.xml of the install folder).</summary>
         public ResStrings Strings { get { return m_strings; } }
 
@@ -117,25 +123,40 @@ namespace AppPlugin
         /// </summary>
         public bool GetValidLicenseKey()
         {
+            if (IsLicenseKeyValid())
+                return true;
+            ResStrings strings = new ResStrings(Config.ModuleStringsFile);
+            strings.SetModule("MessageBoxes");
+            MessageBox.Show(strings.GetString("IDS_InvalidKey"), m_plugin.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            return false;
+        }
+
+        /// <summary>
+        /// GetValidLicenseKey's check without its message: a key that the licence library passes
+        /// (GetData 0), or an evaluation key with days left (ProcessDataEx's maximum less
+        /// ProcessData's days, as the plug-in's GetDataEx.GetRemainingDays counts them).
+        /// </summary>
+        public bool IsLicenseKeyValid()
+        {
             string key = new Licensing(m_plugin.LicensingFile).LicenseKey;
-            int state = -1;
             if (key != null && key.Trim().Length > 0)
             {
                 try
                 {
-                    state = GetData(key);
+                    int days, evaluation, maxDays, ips, edition;
+                    if (GetData(key) == 0)
+                        return true;
+                    ProcessData(key, out days);
+                    ProcessDataEx(key, out evaluation, out maxDays, out ips, out edition);
+                    if (maxDays - days > 0)
+                        return true;
                 }
                 catch (Exception ex)
                 {
                     GFILog.LogEntry(GFILogType.Error, "Licence check failed: " + ex.Message);
                 }
             }
-            if (state == 0)
-                return true;
             GFILog.LogEntry(GFILogType.Error, "No valid licence key in " + m_plugin.LicensingFile);
-            ResStrings strings = new ResStrings(Config.ModuleStringsFile);
-            strings.SetModule("MessageBoxes");
-            MessageBox.Show(strings.GetString("IDS_InvalidKey"), m_plugin.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             return false;
         }
 
