@@ -3,6 +3,7 @@
  * kind, favourites, custom reports and their deletion, scheduled reports behind the named mutex.
  */
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -168,11 +169,22 @@ namespace Tests.Plugin
         public void NewCustomReport_AddedUnderItsReport_ThenRenamedByItsEdit()
         {
             TestHome.Fresh();
-            string name = "Ports seen lately";
-            using (Modals modals = new Modals(form => { if (form is CustomReportsWizard) Host.Finish(form, name); }))
+            string name = "Ports seen lately", sortPage = null;
+            Action<Form> answer = form =>
+            {
+                if (!(form is CustomReportsWizard))
+                    return;
+                ((Button)form.Controls.Find("buttonNext", true)[0]).PerformClick();
+                ComboBox sortFields = (ComboBox)form.Controls.Find("cbSortField", true)[0];
+                sortPage = sortPage ?? String.Join(",", sortFields.Items.Cast<object>()) + "|" + sortFields.Text;
+                Host.Finish(form, name);
+            };
+            using (Modals modals = new Modals(answer))
             using (MainWindow window = Host.Open())
             {
                 Host.Click(window, T03, "Default:NewCustomReport");
+                // The sort page names the report's sort fields, the filter's own chosen.
+                Assert.Equal("Host name,Protocol|Host name", sortPage);
                 TreeNode report = window.FindNode(T03);
                 Assert.Equal(2, report.Nodes.Count);
                 string id = report.Nodes[1].Name;

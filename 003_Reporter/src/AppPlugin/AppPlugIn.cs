@@ -39,7 +39,7 @@ namespace AppPlugin
         /// <summary>Id of the host's selected node; the host sets it through OnRequest("SelectNode").</summary>
         public string m_strItemId = "";
 
-        private readonly ResStrings m_strings = new ResStrings(Config.ModuleStringsFile);
+        private ResStrings m_strings;
         private UserControl m_browser;
 
         /// <summary>The licence library's key check: 0 for a valid key.</summary>
@@ -52,8 +52,9 @@ namespace AppPlugin
         [DllImport("modlop.dll", CallingConvention = CallingConvention.StdCall)]
         private static extern int ProcessDataEx([MarshalAs(UnmanagedType.LPWStr)] string dataParam, out int nEval, out int p_nDays, out int p_nIps, out int p_nEdition);
 
-        /// <summary>The program's strings (Strings.xml of the install folder).</summary>
-        public ResStrings Strings { get { return m_strings; } }
+        /// <summary>The program's strings (Strings.xml of the install folder) with the plug-in's
+        /// (its sort field names for the wizard's sort page).</summary>
+        public ResStrings Strings { get { return m_strings ?? (m_strings = new ResStrings(Config.ModuleStringsFile, m_plugin.ModuleStringsFile)); } }
 
         /// <summary>The scheduling service writes its process id to this file while it runs.</summary>
         public static string SchedulerPidFile { get { return Path.Combine(Config.InstallFolder, "Scheduler.pid"); } }

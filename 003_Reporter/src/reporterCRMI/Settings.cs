@@ -17,15 +17,23 @@ using System.Xml;
 namespace reporterCRMI
 {
     /// <summary>Strings by module: SetModule, then GetString. A missing file throws in the
-    /// constructor; a missing module or key reads "".</summary>
+    /// constructor; a missing module or key reads "". With several files, their modules are
+    /// read as one file's (a module name found in two files reads the first's).</summary>
     public class ResStrings
     {
         private readonly XmlDocument document = new XmlDocument();
         private XmlElement module;
 
-        public ResStrings(string fileName)
+        public ResStrings(params string[] fileNames)
         {
-            document.Load(fileName);
+            document.Load(fileNames[0]);
+            for (int i = 1; i < fileNames.Length; i++)
+            {
+                XmlDocument more = new XmlDocument();
+                more.Load(fileNames[i]);
+                foreach (XmlNode moreModule in more.SelectNodes("Strings/module"))
+                    document.DocumentElement.AppendChild(document.ImportNode(moreModule, true));
+            }
         }
 
         public void SetModule(string moduleName)
