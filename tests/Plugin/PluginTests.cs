@@ -217,7 +217,7 @@ namespace Tests.Plugin
         }
 
         [Fact]
-        public void EditedSchedule_Written()
+        public void EditedSchedule_WrittenAndRenamedInTheTree()
         {
             TestHome.Fresh();
             using (Modals modals = new Modals(Wizard("Weekly run")))
@@ -225,6 +225,7 @@ namespace Tests.Plugin
             {
                 Host.Click(window, "sched0", "EditSchedule");
                 Assert.True(Host.Until(() => Host.Attribute("ScheduledReports.xml", "//report[@id='sched0']", "name") == "Weekly run"));
+                Assert.True(Host.Until(() => window.FindNode("sched0").Text == "Weekly run"));
                 Assert.Equal(T01, Host.Attribute("ScheduledReports.xml", "//report[@id='sched0']", "parentID"));
             }
         }

@@ -62,6 +62,24 @@ namespace Reporter.App
             Controls.Add(toolbar);
             Controls.Add(status);
             LoadTree();
+
+            // The plug-in tells the host nothing after a schedule's edit, and its wizard may close
+            // after EditScheduledDefaultReportSettings returns: the schedules are read again when
+            // their file is written (a half-written file waits for the write that ends it).
+            FileSystemWatcher schedulesFile = new FileSystemWatcher(Path.GetDirectoryName(Config.ScheduledReportsFile), Path.GetFileName(Config.ScheduledReportsFile));
+            schedulesFile.Changed += delegate
+            {
+                try
+                {
+                    BeginInvoke(new MethodInvoker(delegate { try { LoadSchedules(); } catch (XmlException) { } }));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The window has closed.
+                }
+            };
+            schedulesFile.EnableRaisingEvents = true;
+            Disposed += delegate { schedulesFile.Dispose(); };
         }
 
         /// <summary>The plug-in's control, asked for once the window opens (the plug-in may show a notice over it).</summary>
