@@ -226,13 +226,14 @@ namespace Tests.Wizard
             Assert.Equal("3", filter.SelectSingleNode("tabPeriod/@selectedType").Value);
             Assert.Equal(Oa(new DateTime(2026, 11, 2)), filter.SelectSingleNode("tabPeriod/@rangeFirst").Value);
             Assert.Equal(Oa(new DateTime(2026, 11, 9, 23, 59, 59)), filter.SelectSingleNode("tabPeriod/@rangeLast").Value);
-            Assert.Equal("|80|OR|443", String.Join("|", Rows(filter)));
+            // Each row as loaded: brackets, per-scan flag, link, value.
+            Assert.Equal("1 0 False  80|0 1 False OR 443", String.Join("|", Rows(filter)));
         }
 
         static IEnumerable<string> Rows(XmlElement filter)
         {
             foreach (XmlElement row in filter.SelectNodes("tabGeneral/query"))
-                yield return row.GetAttribute("operator") + "|" + row.InnerText;
+                yield return String.Join(" ", row.GetAttribute("lbracket"), row.GetAttribute("rbracket"), row.GetAttribute("perscan"), row.GetAttribute("operator"), row.InnerText);
         }
 
         [Fact]

@@ -3,7 +3,8 @@
  * condition of that query, a value and the link to the row before ("and" / "or"), added and
  * changed through EditFilterDialog. They are saved as the condition rows of the filter's
  * tabGeneral: the value as the row's value, and name, stringcondition and operator (empty for the
- * first row), as the plug-in builds its WHERE text from them. No condition is needed.
+ * first row), with the brackets and per-scan flag a loaded row had, as the plug-in builds its
+ * WHERE text from them. No condition is needed.
  */
 using System;
 using System.Collections;
@@ -26,6 +27,8 @@ namespace Reporter.CustomReports
 			public string Operator;
 			public string StrCondition;
 			public string Value;
+			/// <summary>The row's brackets and per-scan flag, kept as loaded ("" for a new row).</summary>
+			public string LBracket = "", RBracket = "", PerScan = "";
 		}
 
 		private System.Windows.Forms.ListView lvConditions;
@@ -129,6 +132,9 @@ namespace Reporter.CustomReports
 						item.StrCondition = filter.GetQueryProperty("stringcondition");
 						item.Value = filter.GetQueryProperty("");
 						item.Operator = filter.GetQueryProperty("operator");
+						item.LBracket = filter.GetQueryProperty("lbracket");
+						item.RBracket = filter.GetQueryProperty("rbracket");
+						item.PerScan = filter.GetQueryProperty("perscan");
 						FindCondition(item);
 						conditions.Add(item);
 					}
@@ -228,6 +234,10 @@ namespace Reporter.CustomReports
 				filter.SetQueryProperty("name", item.Name);
 				filter.SetQueryProperty("stringcondition", item.StrCondition);
 				filter.SetQueryProperty("operator", i == 0 ? "" : item.Operator);
+				string[] kept = { "lbracket", item.LBracket, "rbracket", item.RBracket, "perscan", item.PerScan };
+				for (int k = 0; k < kept.Length; k += 2)
+					if (kept[k + 1].Length > 0)
+						filter.SetQueryProperty(kept[k], kept[k + 1]);
 			}
 		}
 
