@@ -4,7 +4,8 @@
  * <subreport query=".." fields=".."/> per sub-report; asks the plug-in for each sub-report's SQL
  * (GetSQLForSubReport with the report's conditions) and runs it; and writes the cover-page
  * parameters, the report's rows and each sub-report's rows as one plain HTML file under Reports/
- * of the install folder.
+ * of the install folder. A top-N layout names the parameter holding its top count
+ * (topCount="Pm-TopCount"): its rows stop there, as the report engine's do.
  */
 using System;
 using System.IO;
@@ -33,14 +34,19 @@ namespace Renderer
                 for (int i = 0; i < parameters.GetLength(0); i++)
                     html.Append("<tr><th>" + Encode(parameters[i, 0]) + "</th><td>" + Encode(parameters[i, 1]) + "</td></tr>\n");
             html.Append("</table>\n");
-            Table(html, "rows", report.GetAttribute("fields"), rows);
+            string topCountParameter = report.GetAttribute("topCount");
+            int topCount = Int32.MaxValue;
+            for (int i = 0; topCountParameter.Length > 0 && parameters != null && i < parameters.GetLength(0); i++)
+                if (parameters[i, 0] == topCountParameter)
+                    topCount = Int32.Parse(parameters[i, 1]);
+            Table(html, "rows", report.GetAttribute("fields"), rows, topCount);
 
             foreach (XmlElement sub in report.SelectNodes("subreport"))
             {
                 string query = sub.GetAttribute("query");
                 ADODB.Recordset subRows = AppPlugIn.OpenRows(plugin, plugin.GetSQLForSubReport(query, conditions));
                 html.Append("<h2>" + Encode(query) + "</h2>\n");
-                Table(html, query, sub.GetAttribute("fields"), subRows);
+                Table(html, query, sub.GetAttribute("fields"), subRows, Int32.MaxValue);
                 subRows.Close();
             }
             html.Append("</body></html>\n");
@@ -52,7 +58,7 @@ namespace Renderer
             return path;
         }
 
-        private static void Table(StringBuilder html, string id, string fieldList, ADODB.Recordset rows)
+        private static void Table(StringBuilder html, string id, string fieldList, ADODB.Recordset rows, int most)
         {
             string[] fields = fieldList.Split(';');
             html.Append("<table id=\"" + Encode(id) + "\">\n<tr>");
@@ -60,7 +66,7 @@ namespace Renderer
                 html.Append("<th>" + Encode(field) + "</th>");
             html.Append("</tr>\n");
             rows.MoveFirst();
-            while (!rows.EOF)
+            for (int n = 0; !rows.EOF && n < most; n++)
             {
                 html.Append("<tr>");
                 foreach (string field in fields)

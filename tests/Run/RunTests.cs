@@ -297,6 +297,13 @@ namespace Tests.Run
                 Assert.Equal("Host name - Descending, Port - Ascending", cover["CP_Sort"]);
                 Assert.Equal("20", cover["Pm-TopCount"]);
                 Assert.Equal("10", Cover(Run("repPlugInLNSS[T02]_TopVulnerableHosts", "LNSS7_LastScan"))["Pm-TopCount"]);
+                // A top-N report lists its top count of rows; other reports are not cut.
+                Edit(DataFile, Filter("repPlugInLNSS[T02]_TopVulnerableHosts") + "/tabGeneral", "topCount", "3");
+                string html = Run("repPlugInLNSS[T02]_TopVulnerableHosts", "LNSS7_Last30Days");
+                Assert.Equal("3", Cover(html)["Pm-TopCount"]);
+                Assert.Equal(3, Rows(html, "rows").Count);
+                html = Run(T01, "LNSS7_Last30Days");
+                Assert.True(Rows(html, "rows").Count > Int32.Parse(Cover(html)["Pm-TopCount"]));
                 string lastScan = Query("SELECT [CreatedOn] FROM [Scans] WHERE [Session]=112", "CreatedOn")[0][0];
                 cover = Cover(Run(T01, "LNSS7_LastScan"));
                 Assert.Equal(new[] { lastScan, lastScan, "True" }, new[] { cover["CP_DateFrom"], cover["CP_DateTo"], cover["CP_LastScan"] });
