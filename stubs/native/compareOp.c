@@ -3,7 +3,9 @@
  * CompareScans(session1, session2, referenceScanId, five flags) compares, per compare type, the
  * items of each host scanned in session1 with the same host in session2 (or with the standard
  * scan referenceScanId when it is not 0) and writes the differences into [Compares]: an item
- * only in the right scan is 'Added', one only in the left scan 'Removed'. The items per compare
+ * only in the right scan is 'Added', one only in the left scan 'Removed'. Against a standard
+ * scan (the right scan) the change is read from the standard to the host's scan: an item only
+ * in the host's scan is 'Added', one only in the standard 'Removed'. The items per compare
  * type come from the database's CompareItems view. The flags are accepted and not used.
  * The database is the Data Source of ConnectionString.txt in this library's own folder.
  * Returns 0 on success, 1 when the database cannot be found or opened, 2 on an SQL error.
@@ -26,10 +28,10 @@ static const char *compare_sql =
     "   UNION ALL SELECT a.ScanId, IFNULL(b.ScanId, 0), a.HostName FROM a LEFT JOIN b ON a.HostName = b.HostName WHERE ?3 = 0"
     "   UNION ALL SELECT 0, b.ScanId, b.HostName FROM b WHERE ?3 = 0 AND b.HostName NOT IN (SELECT HostName FROM a))"
     " INSERT INTO Compares(CompareType, LeftScanId, RightScanId, HostName, Item, ChangeType)"
-    " SELECT c.CompareType, p.L, p.R, p.H, c.Item, 'Added' FROM pairs p JOIN CompareItems c ON c.ScanId = p.R"
+    " SELECT c.CompareType, p.L, p.R, p.H, c.Item, CASE WHEN ?3 = 0 THEN 'Added' ELSE 'Removed' END FROM pairs p JOIN CompareItems c ON c.ScanId = p.R"
     "   WHERE NOT EXISTS (SELECT 1 FROM CompareItems d WHERE d.ScanId = p.L AND d.CompareType = c.CompareType AND d.Item = c.Item)"
     " UNION ALL"
-    " SELECT c.CompareType, p.L, p.R, p.H, c.Item, 'Removed' FROM pairs p JOIN CompareItems c ON c.ScanId = p.L"
+    " SELECT c.CompareType, p.L, p.R, p.H, c.Item, CASE WHEN ?3 = 0 THEN 'Removed' ELSE 'Added' END FROM pairs p JOIN CompareItems c ON c.ScanId = p.L"
     "   WHERE NOT EXISTS (SELECT 1 FROM CompareItems d WHERE d.ScanId = p.R AND d.CompareType = c.CompareType AND d.Item = c.Item)";
 
 /* Fills path with the database file named by ConnectionString.txt beside this library. */

@@ -387,7 +387,9 @@ namespace Tests.Run
                 Assert.True(Query("SELECT * FROM [Compares]", "ComparesId").Count > before);
                 Assert.All(rows, row => Assert.Equal("15", row["RightScanId"]));
                 Assert.Equal("109 111 112", Sessions(rows));
-                Assert.Contains(rows, row => row["HostName"] == "pc-alice" && row["Item"] == "Guest");
+                // Read from the standard to the host's scan: the hotfix since installed is added, the Guest account since gone removed.
+                Assert.Contains(rows, row => row["HostName"] == "pc-alice" && row["Item"] == "KB921883" && row["ChangeType"] == "Added");
+                Assert.Contains(rows, row => row["HostName"] == "pc-alice" && row["Item"] == "Guest" && row["ChangeType"] == "Removed");
             });
         }
 
