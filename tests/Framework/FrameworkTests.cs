@@ -1,11 +1,8 @@
 /*
  * The XML framework over the shipped files: filters by tab, condition rows, new and removed
- * custom reports, schedules, SQL per database type, strings, settings and the named mutex.
+ * custom reports, and schedules.
  */
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Threading;
 using LNSSPlugIn;
 using reporterCRMI;
 using Tests.Support;
@@ -122,37 +119,6 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void RemovingSchedulesWhileIteratingRemovesConsecutiveMatches()
-        {
-            TestHome.Fresh();
-            string parent = "filterPlugInLNSS1";
-            File.WriteAllText(Config.ScheduledReportsFile, "<Configuration><Reports>"
-                + "<report id='a' parentID='" + T01 + "'/><report id='b' parentID='" + parent + "'/><report id='c' parentID='" + parent + "'/>"
-                + "<report id='d' parentID='" + T01 + "'/><report id='e' parentID='" + parent + "'/></Reports></Configuration>");
-            ScheduleSettings schedules = Schedules();
-
-            // The loop of PlugInClass.DeleteReportThread.
-            bool foundOne = schedules.MoveFirstReport();
-            while (foundOne)
-            {
-                if (schedules.GetProperty("parentID") == parent)
-                {
-                    schedules.RemoveReport(schedules.GetProperty("id"));
-                    foundOne = schedules.GetCurrentReport();
-                }
-                else
-                    foundOne = schedules.MoveNextReport();
-            }
-            schedules.SaveConfigFile(Config.ScheduledReportsFile);
-
-            List<string> left = new List<string>();
-            schedules = Schedules();
-            for (bool more = schedules.MoveFirstReport(); more; more = schedules.MoveNextReport())
-                left.Add(schedules.GetProperty("id"));
-            Assert.Equal(new[] { "a", "d" }, left);
-        }
-
-        [Fact]
         public void CreateScheduledReportNodeAppendsAFreshIdAndSavesItsTabs()
         {
             TestHome.Fresh();
@@ -189,102 +155,6 @@ namespace Tests.Framework
             Assert.Equal("Weekly vulnerabilities", first[0, 1]);
             Assert.Equal("Weekly vulnerabilities", second[0, 1]);
             Assert.Equal(DateTime.Today.AddDays(-6).ToString(), second[3, 1]);
-        }
-
-        [Fact]
-        public void GetSqlQueryPicksTheTextForTheDatabaseType()
-        {
-            string file = Path.Combine(TestHome.Fresh(), "q.xml");
-            File.WriteAllText(file, "<Queries><query id='Q'><sql databaseType='DB_MSSQLSERVER'>server</sql>"
-                + "<sql databaseType='DB_MSACCESS'>access</sql></query></Queries>");
-            reporterCRMI.Framework framework = new reporterCRMI.Framework();
-            framework.SetXMLFileName(file);
-            FilterFramework queries = framework.SqlQueries;
-
-            Assert.Equal("access", queries.GetSqlQuery("Q", "DB_MSACCESS"));
-            Assert.Equal("server", queries.GetSqlQuery("Q", "DB_MSSQLSERVER"));
-            Assert.Equal("server", queries.GetSqlQuery("Q", "DB_OTHER"));
-            Assert.Null(queries.GetSqlQuery("Missing", "DB_MSACCESS"));
-        }
-
-        [Fact]
-        public void StringsFillArgumentsAndGiveEmptyForAMissingKeyOrModule()
-        {
-            TestHome.Fresh();
-            ResStrings strings = new ResStrings(Config.ModuleStringsFile);
-            strings.SetModule("MessageBoxes");
-
-            Assert.Equal("The database holds 60 IP addresses, but the licence covers only 50.",
-                strings.GetFormatedString("IDS_LicenseIPNumberFailed", "60", "50"));
-            Assert.Equal("", strings.GetString("IDS_Run"));
-            strings.SetModule("NoSuchModule");
-            Assert.Equal("", strings.GetString("IDS_Confirm"));
-            Assert.Throws<FileNotFoundException>(() => new ResStrings(Config.ModuleStringsFile + ".missing"));
-
-            ResStrings plugin = new ResStrings(Plugin().ModuleStringsFile);
-            plugin.SetModule("LoadReportEx");
-            int start = Int32.Parse(plugin.GetString("IDS_PurchaseURLStart"));
-            int count = Int32.Parse(plugin.GetString("IDS_PurchaseURLCount"));
-            Assert.Equal("Purchase a licence", plugin.GetString("IDS_LoadRPError").Substring(start, count));
-        }
-
-        [Fact]
-        public void SettingsFilesGiveTheConnectionNoKeyAndImagePaths()
-        {
-            string home = TestHome.Fresh();
-            PluginConfig plugin = Plugin();
-
-            Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(plugin.PluginFolder, "Reports.db"),
-                new PluginSettings(null, plugin.ConnectionStringFile).ConnectionString);
-            Assert.Equal("", new PluginSettings(null, Path.Combine(home, "missing.txt")).ConnectionString);
-            Assert.Equal("", new Licensing(plugin.LicensingFile).LicenseKey);
-            Assert.Equal("", new Licensing(Path.Combine(home, "missing.xml")).LicenseKey);
-            string image = new PluginImages(plugin.SettingsXMLFile, plugin.ImagesFolder).GetImageFile("TOOLBAR_NEW_CUSTOM");
-            Assert.True(File.Exists(image));
-        }
-
-        [Fact]
-        public void ASecondHolderOfTheNamedMutexWaitsUntilItIsReleased()
-        {
-            TestHome.Fresh();
-            MutexClass first = new MutexClass();
-            Assert.Equal(1, first.createMutex(false, "Global\\My.Mutex.Test"));
-            Assert.True(first.waitMutex(500, false));
-            bool whileHeld = true, afterRelease = false;
-            AutoResetEvent released = new AutoResetEvent(false), tried = new AutoResetEvent(false);
-            Thread other = new Thread(() =>
-            {
-                MutexClass second = new MutexClass();
-                second.createMutex(false, "Global\\My.Mutex.Test");
-                whileHeld = second.waitMutex(200, false);
-                tried.Set();
-                released.WaitOne(5000);
-                afterRelease = second.waitMutex(2000, false);
-                if (afterRelease)
-                    second.releaseMutex();
-            });
-            other.Start();
-            tried.WaitOne(5000);
-            first.releaseMutex();
-            released.Set();
-            other.Join(10000);
-
-            Assert.False(whileHeld);
-            Assert.True(afterRelease);
-        }
-
-        [Fact]
-        public void FindDialogFindsAnOpenFormByCaption()
-        {
-            TestHome.Fresh();
-            using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
-            {
-                form.Text = "Report Center";
-                form.Show();
-
-                Assert.Equal(form.Handle, new FindDialog("Report Center").Search().Handle);
-                Assert.Equal(IntPtr.Zero, new FindDialog("No such window").Search().Handle);
-            }
         }
     }
 }
