@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using AppPlugin;
 using CommInterface;
 using LNSSPlugIn;
@@ -133,6 +134,13 @@ namespace Tests.Plugin
         public void DeleteCustomReport_BehindTheLicenceCheck_RemovesTheFilterItsSchedulesAndFavourite()
         {
             TestHome.Fresh();
+            // Two consecutive schedules of the custom report: sched1 and its copy sched2.
+            XmlDocument schedules = new XmlDocument();
+            schedules.Load(reporterCRMI.Config.ScheduledReportsFile);
+            XmlElement copy = (XmlElement)schedules.SelectSingleNode("//report[@id='sched1']").CloneNode(true);
+            copy.SetAttribute("id", "sched2");
+            schedules.SelectSingleNode("//Reports").AppendChild(copy);
+            schedules.Save(reporterCRMI.Config.ScheduledReportsFile);
             using (Modals modals = new Modals())
             using (MainWindow window = Host.Open())
             {
@@ -153,9 +161,11 @@ namespace Tests.Plugin
                 Assert.Null(window.FindNode(Filter1));
                 Assert.Null(window.FindNode("fav" + Filter1));
                 Assert.Null(window.FindNode("sched1"));
+                Assert.Null(window.FindNode("sched2"));
                 Assert.NotNull(window.FindNode("sched0"));
                 Assert.Null(Host.Attribute("LNSSPlugIn/PluginData.xml", "//filter[@id='" + Filter1 + "']", "id"));
                 Assert.Null(Host.Attribute("ScheduledReports.xml", "//report[@id='sched1']", "id"));
+                Assert.Null(Host.Attribute("ScheduledReports.xml", "//report[@id='sched2']", "id"));
                 Assert.NotNull(Host.Attribute("ScheduledReports.xml", "//report[@id='sched0']", "id"));
             }
         }
@@ -230,7 +240,6 @@ namespace Tests.Plugin
             }
         }
 
-        // Hangs under Mono until CustomReportsWizard.SaveSchedule calls its form (Hide, DialogResult, Close) through Invoke.
         [Fact]
         public void SecondHolderOfTheMutex_ClosesTheWizardWithTheForcedCloseMessage()
         {
