@@ -25,7 +25,7 @@ namespace AppPlugin
         string[] GetDataParam(AppPlugIn plugin, ScheduleSettings schedule, string connectionString, string databaseType, Filter filter);
     }
 
-    public partial class AppPlugIn : FrameworkPlugin
+    public abstract partial class AppPlugIn : FrameworkPlugin
     {
         /// <summary>The host's control: the special wizards run on its thread (set by the host).</summary>
         public static UserControl AppCtrl;
@@ -176,12 +176,12 @@ namespace AppPlugin
             }
         }
 
-        public virtual int EditScheduledDefaultReportSettings(string scheduleId) { return -1; }
-        public virtual Bitmap GetIcon(string imageIndex) { return null; }
-        public virtual string[] GetInstantParamList(string runCondition, string connectionString, string databaseType, UserControl appCtrl) { return null; }
-        public virtual string GetPropertyPageTitle(bool addFilter) { return ""; }
-        public virtual IEntityPlugin GetReportParams() { return null; }
-        public virtual string GetSQLForSubReport(string subReport, string[] conditions) { return ""; }
-        public virtual string GetSqlString(string queryId, string[] conditions) { return null; }
+        public abstract int EditScheduledDefaultReportSettings(string scheduleId);
+        public abstract Bitmap GetIcon(string imageIndex);
+        public abstract string[] GetInstantParamList(string runCondition, string connectionString, string databaseType, UserControl appCtrl);
+        public abstract string GetPropertyPageTitle(bool addFilter);
+        public abstract IEntityPlugin GetReportParams();
+        public abstract string GetSQLForSubReport(string subReport, string[] conditions);
+        public abstract string GetSqlString(string queryId, string[] conditions);
     }
 }
