@@ -151,17 +151,14 @@ namespace Reporter.CustomReports
 		}
 
 		/// <summary>
-		/// The position of the row's condition among its query's conditions, and the query's icon,
-		/// as EditFilterDialog shows them.
+		/// The position of the row's condition among its query's conditions, as EditFilterDialog
+		/// shows it.
 		/// </summary>
 		private void FindCondition(ConditionItem item)
 		{
 			FilterQuery queries = _Data.FilterQuery;
 			if (!queries.MoveToQuery(item.Name))
 				return;
-			string image = queries.GetQueryProperty("ImageIndex");
-			if (image != null && image.Length != 0)
-				item.ImageIndex = Int32.Parse(image);
 			int i = 0;
 			for (string cond = queries.GetFirstCondition(); cond != null; cond = queries.GetNextCondition(), i++)
 				if (cond == item.StrCondition)
