@@ -29,16 +29,17 @@ namespace Renderer
             StringBuilder html = new StringBuilder();
             string title = Encode(report.GetAttribute("title"));
             html.Append("<html><head><meta charset=\"utf-8\"><title>" + title + "</title></head><body>\n<h1>" + title + "</h1>\n");
+            string topCountParameter = report.GetAttribute("topCount");
+            int topCount = Int32.MaxValue;
             html.Append("<table id=\"parameters\">\n");
             if (parameters != null)
                 for (int i = 0; i < parameters.GetLength(0); i++)
+                {
                     html.Append("<tr><th>" + Encode(parameters[i, 0]) + "</th><td>" + Encode(parameters[i, 1]) + "</td></tr>\n");
+                    if (topCountParameter.Length > 0 && parameters[i, 0] == topCountParameter)
+                        topCount = Int32.Parse(parameters[i, 1]);
+                }
             html.Append("</table>\n");
-            string topCountParameter = report.GetAttribute("topCount");
-            int topCount = Int32.MaxValue;
-            for (int i = 0; topCountParameter.Length > 0 && parameters != null && i < parameters.GetLength(0); i++)
-                if (parameters[i, 0] == topCountParameter)
-                    topCount = Int32.Parse(parameters[i, 1]);
             Table(html, "rows", report.GetAttribute("fields"), rows, topCount);
 
             foreach (XmlElement sub in report.SelectNodes("subreport"))
