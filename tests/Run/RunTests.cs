@@ -261,11 +261,11 @@ namespace Tests.Run
         {
             Test(() =>
             {
-                // A scan of the custom report's selection is gone: its message (the cover page,
-                // dated by that scan, then ends the run).
+                // A scan of the custom report's selection is gone: its message, then the report of
+                // the scans still there.
                 Edit(DataFile, Filter("filterPlugInLNSS2") + "/tabPeriod", "selectedType", "4");
-                Edit(DataFile, Filter("filterPlugInLNSS2") + "/tabScanSelection", "useLastScan", "False", "scanSession", "999");
-                Run("filterPlugInLNSS2", "Custom");
+                Edit(DataFile, Filter("filterPlugInLNSS2") + "/tabScanSelection", "useLastScan", "False", "scanSession", "104,999");
+                Assert.Equal("104", Sessions(Rows(Run("filterPlugInLNSS2", "Custom"), "rows")));
                 Assert.True(modals.Saw("The scan 999 is no longer in the database."));
 
                 // A profile or target gone (its wizard offers only those in the database): the custom
@@ -363,6 +363,16 @@ namespace Tests.Run
                     Assert.Equal(DateTime.Today.AddDays(-6).ToString(), cover["CP_DateFrom"]);
                     Assert.Equal(schedule.Value[2], Sessions(Rows(html, "rows")));
                 }
+
+                // The schedule's chosen scans: 112 alone leaves nothing to compare, though session 11 (109 renumbered) is part of its number.
+                Query("UPDATE [Scans] SET [Session]=11 WHERE [Session]=109");
+                Edit(schedules, "//report[@id='sched2']/tabScanSelection", "scanSession", "112");
+                int before = Query("SELECT * FROM [Compares]", "ComparesId").Count;
+                reporterCRMI.Framework again = new reporterCRMI.Framework();
+                again.SetXMLFileName(schedules);
+                Assert.True(again.ScheduleReports.MoveToReport("sched2"));
+                Printed(() => ScheduleCommand.RunSchedule(again.ScheduleReports, window.plugin));
+                Assert.Equal(before, Query("SELECT * FROM [Compares]", "ComparesId").Count);
             });
         }
 
@@ -390,6 +400,14 @@ namespace Tests.Run
                 // Read from the standard to the host's scan: the hotfix since installed is added, the Guest account since gone removed.
                 Assert.Contains(rows, row => row["HostName"] == "pc-alice" && row["Item"] == "KB921883" && row["ChangeType"] == "Added");
                 Assert.Contains(rows, row => row["HostName"] == "pc-alice" && row["Item"] == "Guest" && row["ChangeType"] == "Removed");
+
+                // Chosen scans: 112 alone leaves nothing to compare, though session 11 (109 renumbered) is part of its number.
+                Query("UPDATE [Scans] SET [Session]=11 WHERE [Session]=109");
+                Edit(DataFile, Filter(T28) + "/tabScanSelection", "scanSession", "112");
+                before = Query("SELECT * FROM [Compares]", "ComparesId").Count;
+                PickScans("Default", "OFFICE");
+                Run(T28, "LNSS7_Last7Days");
+                Assert.Equal(before, Query("SELECT * FROM [Compares]", "ComparesId").Count);
             });
         }
 

@@ -1371,6 +1371,7 @@ namespace LNSSPlugIn
                     //signal that the thread is aborting and ask wizard form to close
                     GFILog.LogEntry(GFILogType.Message, "Aborting synchronization process ...");
                     dlg.End();
+                    dlgRes = DialogResult.Abort;
                     ctrl.Invoke(OnDelegateWizardForcedToClose);
                     return;
                 }
@@ -2209,6 +2210,7 @@ namespace LNSSPlugIn
                    //signal that the thread is aborting and ask wizard form to close
                    GFILog.LogEntry(GFILogType.Message, "Aborting synchronization process ...");
                    dlg.End();
+                   dlgRes = DialogResult.Abort;
                    ctrl.Invoke(OnDelegateWizardForcedToClose);
                    return;
                }

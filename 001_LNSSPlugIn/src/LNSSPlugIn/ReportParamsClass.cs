@@ -73,6 +73,8 @@ namespace LNSSPlugIn
 					createdOn= rs.Fields["CreatedOn"].Value.ToString();
 				else
 					createdOn="";
+				rs.Close();
+				conn.Close();
 				if(createdOn!=null && createdOn.Length>0)
 				{
 					try
@@ -116,6 +118,8 @@ namespace LNSSPlugIn
 					createdOn= rs.Fields["CreatedOn"].Value.ToString();
 				else
 					createdOn="";
+				rs.Close();
+				conn.Close();
 				if(createdOn!=null && createdOn.Length>0)
 				{
 					try
@@ -145,7 +149,7 @@ namespace LNSSPlugIn
 			{
 				string att=GetScanCreatedOn(scanSessions[i]);
 				GFILog.LogEntry(GFILogType.Informational, "+++++++++++++++++++ : "+att);
-				dateCreatedOn[i]=DateTime.Parse(GetScanCreatedOn(scanSessions[i]));
+				dateCreatedOn[i]=att.Length>0 ? DateTime.Parse(att) : (getMin ? DateTime.MaxValue : DateTime.MinValue);
 				GFILog.LogEntry(GFILogType.Informational, "createdOn[{0}] = {1}", i, dateCreatedOn[i].ToString());
 			}
                 
@@ -158,7 +162,8 @@ namespace LNSSPlugIn
 				foreach (DateTime curr in dateCreatedOn)
 					if ( curr< min)
 						min=curr;
-				to_return=min.ToString();
+				if(min!=DateTime.MaxValue)
+					to_return=min.ToString();
 			}
 			else //MAX
 			{
@@ -166,7 +171,8 @@ namespace LNSSPlugIn
 				foreach (DateTime curr in dateCreatedOn)
 					if ( curr> max)
 						max=curr;
-				to_return=max.ToString();
+				if(max!=DateTime.MinValue)
+					to_return=max.ToString();
 			}
 			return to_return;
 		}
@@ -947,6 +953,8 @@ namespace LNSSPlugIn
 			if(!adoRst.EOF)
 			{
 				string maxComparesID=adoRst.Fields["MaxComparesID"].Value.ToString();
+				adoRst.Close();
+				adoConn.Close();
 				if(maxComparesID!="")
 					return Int32.Parse(maxComparesID);
 			}
@@ -971,9 +979,9 @@ namespace LNSSPlugIn
 			if (profile!=null && profile.Trim().Length!=0 && target!=null && target.Trim().Length!=0)
 			
 			{
+				ADODB.ConnectionClass connExi=new ADODB.ConnectionClass();
 				try
 				{
-					ADODB.ConnectionClass connExi=new ADODB.ConnectionClass();
 				
 					PluginConfig pCfg=new PluginConfig("mainPluginLNSS8Id");
 					PluginSettings pSettings=new PluginSettings(null, pCfg.ConnectionStringFile);
@@ -1019,7 +1027,7 @@ namespace LNSSPlugIn
 						int currentScanSession=Int32.Parse(rstExi.Fields["Session"].Value.ToString());
 						if (selectedScansSearchByDate!=null && selectedScansSearchByDate.Trim().Length!=0)
 								{
-							if(selectedScansSearchByDate.IndexOf (currentScanSession.ToString())>=0)
+							if(Array.IndexOf(selectedScansSearchByDate.Split(','), currentScanSession.ToString())>=0)
 							{
 								scanSessions.Add(currentScanSession);
 								GFILog.LogEntry(GFILogType.Informational, "Push for compare session : " + currentScanSession);
@@ -1100,6 +1108,10 @@ namespace LNSSPlugIn
 				{
 					GFILog.LogEntry(GFILogType.Error, ex.Message);
 				}
+				finally
+				{
+					connExi.Close();
+				}
 			}
 		}
 		private static void GenerateComparesScheduled(ScheduleSettings schedSettings, Filter parentFilter, string sDatabaseType)
@@ -1120,9 +1132,9 @@ namespace LNSSPlugIn
 			//we need that profile and target to be set
 			if (profile!=null && profile.Trim().Length!=0 && target!=null && target.Trim().Length!=0)
 			{
+				ADODB.ConnectionClass connExi=new ADODB.ConnectionClass();
 				try
 				{
-					ADODB.ConnectionClass connExi=new ADODB.ConnectionClass();
 				
 					PluginConfig pCfg=new PluginConfig("mainPluginLNSS8Id");
 					PluginSettings pSettings=new PluginSettings(null, pCfg.ConnectionStringFile);
@@ -1162,7 +1174,7 @@ namespace LNSSPlugIn
 						int currentScanSession=Int32.Parse(rstExi.Fields["Session"].Value.ToString());
 						if (selectedScansSearchByDate!=null && selectedScansSearchByDate.Trim().Length!=0)
 						{
-							if(selectedScansSearchByDate.IndexOf ( currentScanSession.ToString())>=0)
+							if(Array.IndexOf(selectedScansSearchByDate.Split(','), currentScanSession.ToString())>=0)
 							{
 								GFILog.LogEntry(GFILogType.Informational, "Push for comparison, session : "+currentScanSession.ToString());
 								scanSessions.Add(currentScanSession);
@@ -1230,6 +1242,10 @@ namespace LNSSPlugIn
 				{
 					GFILog.LogEntry(GFILogType.Error, ex.Message);
 				}
+				finally
+				{
+					connExi.Close();
+				}
 			}
 		}
 		private string GetTabGeneralSortParam(AppPlugin.AppPlugIn p_appPlugIn, Filter filter)
@@ -1291,14 +1307,14 @@ namespace LNSSPlugIn
 			string target=filter.GetProperty("scanTarget",true);
 			if(profile!=null && profile.Trim().Length>0)
 			{
-				profile=FormatQueryChars(profile);
+				profile=Format4Sql(profile);
 				strProfileQuery = "[Scans].[Profile]='"+profile+"' ";
 				try
 				{
 					ADODB.ConnectionClass profileconn=new ADODB.ConnectionClass();
 					profileconn.Open(m_sConnString , "" , "" , 0 );
 					ADODB.Recordset rstProfile=new Recordset();
-					rstProfile.Open("SELECT * FROM [Scans] WHERE [Profile]='"+FormatQueryChars(profile)+"'", profileconn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+					rstProfile.Open("SELECT * FROM [Scans] WHERE [Profile]='"+profile+"'", profileconn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
 					rstProfile.MoveFirst();
 					if(rstProfile.EOF)
 					{
@@ -1335,6 +1351,8 @@ namespace LNSSPlugIn
 						rstTarget.MoveFirst();
 						if(!rstTarget.EOF)
 							validTarget=true;
+						rstTarget.Close();
+						targetConn.Close();
 					}
 					catch (Exception ex)
 					{
@@ -2134,6 +2152,8 @@ namespace LNSSPlugIn
 						selectedScans=rstScans.Fields["Session"].Value.ToString();
 					else
 						selectedScans="";		
+					rstScans.Close();
+					conn.Close();
 				}
 				else
 				{
@@ -2173,6 +2193,8 @@ namespace LNSSPlugIn
 							break;
 						}
 					}						
+					rstScans.Close();
+					conn.Close();
 					strQuery=strQuery.Remove( strQuery.Length-4, 4);
 					strQuery+=")";
 				}
@@ -2308,6 +2330,8 @@ namespace LNSSPlugIn
 					lastScanSelection=rstScans.Fields["Session"].Value.ToString();
 				else
 					lastScanSelection="";
+				rstScans.Close();
+				conn.Close();
 				
 				if(lastScanSelection!=null && lastScanSelection.Length>0)	
 					strQuery="([Scans].[Session]='"+lastScanSelection+"')";
