@@ -422,6 +422,23 @@ namespace Tests.Run
                 Assert.Null(Run(T01, "LNSS_CustomDate"));
                 Assert.Equal(3, modals.Seen.Count(seen => seen.StartsWith("CustomReportsWizard")));
                 Assert.Empty(Query("SELECT * FROM [Compares]", "ComparesId"));
+
+                // A special wizard whose save fails (its data file cannot be written) abandons the run too.
+                string data = DataFile, saved = File.ReadAllText(data);
+                PickScans("Full Scan", "LAB");
+                Action<Form> pick = answer;
+                answer = form =>
+                {
+                    if (File.Exists(data))
+                    {
+                        File.Delete(data);
+                        Directory.CreateDirectory(data);
+                    }
+                    pick(form);
+                };
+                Assert.Null(Run(T04, "LNSS7_Last30Days"));
+                Directory.Delete(data);
+                File.WriteAllText(data, saved);
             });
         }
 

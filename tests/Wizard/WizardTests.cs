@@ -209,6 +209,11 @@ namespace Tests.Wizard
         public void EditedCustomReportKeepsItsRowsAndTakesARange()
         {
             TestHome.Fresh();
+            // Saved without an inner sort field, though its report has them: the sort page still loads.
+            XmlDocument data = new XmlDocument();
+            data.Load(Plugin().PluginDataFile);
+            ((XmlElement)data.SelectSingleNode(Filter("filterPlugInLNSS2") + "/tabGeneral")).RemoveAttribute("innerSortFields");
+            data.Save(Plugin().PluginDataFile);
             CustomReportsWizard wizard = Open(Data(WizardType.EditReport, "filterPlugInLNSS2"));
             Walk(wizard, "rbTimeRange", "DateTimeSelectPage");
             Get<RadioButton>(wizard, "rbRange").Checked = true;

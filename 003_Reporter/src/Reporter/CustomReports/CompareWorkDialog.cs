@@ -188,7 +188,7 @@ namespace Reporter.CustomReports
 				progressAdvancingTime = (int)(progressAdvancingTime*1.1);
 			
 				if (this.noDialog == false)
-					progressOverall.Value = i;
+					this.Invoke(new MethodInvoker(delegate { progressOverall.Value = i; }));
 			
 				// job impression
 				if ((i % (progressAdvTimeConst/compareCount)) == 0 || i == 0)
@@ -213,7 +213,7 @@ namespace Reporter.CustomReports
 			// The last job may still be running after tick 99, so closing waits for it.
 			if (jobThread != null)
 				jobThread.Join();
-			this.Close();
+			this.Invoke(new MethodInvoker(Close));
 		}
 
 		private void CompareJob()

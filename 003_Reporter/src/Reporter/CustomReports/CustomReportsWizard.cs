@@ -1250,12 +1250,13 @@ namespace Reporter.CustomReports
 				cb.SetText( "Synchronizing with Scheduler. Please wait ..." );
 
 				GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Attempting to create mutex.");
-				// createMutex must return 1. Any other value logs and returns without saving, and
-				// the finally block still closes the dialog.
+				// createMutex must return 1. Any other value logs and returns Abort without saving,
+				// and the finally block still closes the dialog.
 				int ret = myMutex.createMutex(false , "Global\\My.Mutex.Test" );
 				if( ret != 1 )
 				{
 					GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Error or locked mutex");
+					this.Invoke(new MethodInvoker(delegate { this.DialogResult = DialogResult.Abort; }));
 					return;
 				}
                     
@@ -1404,22 +1405,30 @@ namespace Reporter.CustomReports
 		/// <summary>
 		/// Runs on _SavingThread for the three Custom...Specify types. The pages write into the
 		/// filter supplied as _Data.UseFilter rather than a looked-up or newly added one, and that
-		/// filter is saved to DataFileName.
+		/// filter is saved to DataFileName; any exception becomes _SaveReportsError.
 		/// </summary>
 		public void SaveSpecialCustom()
 		{
 			Filter tempFilter = _Data.UseFilter;
 
-			GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Saving the special wizard pages ...");
-			foreach( IWizardPage page in _Pages )
+			try
 			{
-				GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Saving page {0} ...", page.Page.Name );
-				page.SaveData(tempFilter, _Data );
-				GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Done.");
-			}
+				GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Saving the special wizard pages ...");
+				foreach( IWizardPage page in _Pages )
+				{
+					GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Saving page {0} ...", page.Page.Name );
+					page.SaveData(tempFilter, _Data );
+					GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Done.");
+				}
 			
-			tempFilter.SaveFilters( _Data.DataFileName );
-			GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Done saving.");
+				tempFilter.SaveFilters( _Data.DataFileName );
+				GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV, "Done saving.");
+			}
+			catch( System.Exception e )
+			{
+				GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.ERROR, "An exception occurred. " + e.Message );
+				_SaveReportsError = e.Message;
+			}
 		}	
 		
 		/// <summary>
@@ -1457,6 +1466,7 @@ namespace Reporter.CustomReports
                 Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey
                     ( Config.RegistryConfig, true );
                 key.SetValue ("UpdateScheduled", 1 );
+                key.Close();
 			
                 GfiLogging.GFILog.LogEntry( GfiLogging.GFILogType.DEV,"UpdateScheduled=1"); 
             

@@ -370,7 +370,8 @@ namespace Reporter.CustomReports
 					e.DrawFocusRectangle();
 				e.Graphics.DrawImage(imageListConditions.Images[item.ImageIndex], e.Bounds.Left+2, e.Bounds.Top + 1, 
 						imageListConditions.ImageSize.Width, imageListConditions.ImageSize.Height);
-				e.Graphics.DrawString(item.ToString(), e.Font, new SolidBrush(e.ForeColor), 
+				using (SolidBrush brush = new SolidBrush(e.ForeColor))
+					e.Graphics.DrawString(item.ToString(), e.Font, brush, 
 						e.Bounds.Left + imageListConditions.ImageSize.Width + 4, e.Bounds.Top + 2);
 			}
 		}

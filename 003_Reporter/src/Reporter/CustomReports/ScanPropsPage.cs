@@ -207,7 +207,8 @@ namespace Reporter.CustomReports
 			string  s="";
 			
 			// fill the combobox...
-			myRs.MoveFirst();
+			if (!myRs.EOF)
+				myRs.MoveFirst();
 			// Null or blank profiles are skipped, so the combo holds only non-empty names.
 			while (!myRs.EOF)
 			{
@@ -219,6 +220,7 @@ namespace Reporter.CustomReports
 				myRs.MoveNext();
 			}
 			myRs.Close();
+			myAdoConn.Close();
 		}
 
 		#endregion
@@ -260,6 +262,7 @@ namespace Reporter.CustomReports
 				myRs.MoveNext();
 			}
 			myRs.Close();
+			myAdoConn.Close();
 		}
 		#endregion
 		#region Page Properties

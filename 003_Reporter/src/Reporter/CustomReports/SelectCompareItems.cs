@@ -492,6 +492,7 @@ namespace Reporter.CustomReports
 				rs.MoveNext();
 			}
 			rs.Close();
+			cn.Close();
 		
 		}
 

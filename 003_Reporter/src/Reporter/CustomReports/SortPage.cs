@@ -116,7 +116,7 @@ namespace Reporter.CustomReports
 				if (selectIdx != -1)
 					this.cbSortField.SelectedIndex = selectIdx;
 
-				if (cbInnerSortField.Enabled)
+				if (cbInnerSortField.Enabled && HasInnerSortCondition(filter))
 				{
 					string innerSortFields = filter.GetProperty("innerSortFields", true);
 					string innerSortDirection = filter.GetProperty("innerSortDirection", true);
