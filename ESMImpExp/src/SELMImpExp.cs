@@ -121,7 +121,7 @@ namespace ESMImpExp
                     m_sDefIds += el.Attributes["toolId"].Value + ";";
                 }
                 string sPathXt = "Configuration/Tools/tool[@toolId='{0}']/Filters";
-                XmlNode toolsNode2;
+                XmlNode filtersNode;
 
                 // The id list ends with ";", so the split also yields one trailing empty string.
                 string[] defIdsArr = m_sDefIds.Split(";".ToCharArray());
@@ -152,7 +152,7 @@ namespace ESMImpExp
                     }
 
                     //get the parent node where to import it
-                    toolsNode2 = xmlDoc.SelectSingleNode(String.Format(sPathXt, node.Attributes.GetNamedItem("toolId").Value));
+                    filtersNode = xmlDoc.SelectSingleNode(String.Format(sPathXt, node.Attributes.GetNamedItem("toolId").Value));
                     // The element is created in the target document and the attributes are copied
                     // one by one, because the source node belongs to a different XmlDocument.
                     newel = xmlDoc.CreateElement("filter");
@@ -194,7 +194,7 @@ namespace ESMImpExp
                     // The child content is copied as markup text and parsed again into the target
                     // document. The attributes set above stay as they are.
                     newel.InnerXml = node.InnerXml;
-                    toolsNode2.AppendChild(newel);
+                    filtersNode.AppendChild(newel);
                     impExT.addDebugMessage(2, "Importing custom report <" + node.Attributes["name"].Value + ">.", "success", "");
                 }
 

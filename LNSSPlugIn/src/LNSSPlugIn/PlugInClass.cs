@@ -1741,11 +1741,11 @@ namespace LNSSPlugIn
                     if (MessageBox.Show(Strings.GetString("IDS_AddFavoriteRep"), Strings.GetString("IDS_Confirm"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
                         // read config file for image info
-                        reporterCRMI.Framework crmi1 = new reporterCRMI.Framework();
-                        crmi1.SetXMLFileName(m_sConfigFile);
+                        reporterCRMI.Framework configCrmi = new reporterCRMI.Framework();
+                        configCrmi.SetXMLFileName(m_sConfigFile);
                         // Custom filters take their favourite icon from the parent built-in
                         // report's config entry.
-                        FxTool parentTool = crmi1.MainTool.FindTool(filterFramework.GetParentID());
+                        FxTool parentTool = configCrmi.MainTool.FindTool(filterFramework.GetParentID());
 
                         string imageIndex = System.IO.Path.Combine(m_plugin.ImagesFolder, parentTool.GetProperty("imageIndex"));
 

@@ -654,7 +654,7 @@ namespace Reporter.CustomReports
 			this.ShowInTaskbar = false;
 			this.StartPosition = ((System.Windows.Forms.FormStartPosition)(resources.GetObject("$this.StartPosition")));
 			this.Text = resources.GetString("$this.Text");
-			this.Load += new System.EventHandler(this.NewRuleWizard_Load);
+			this.Load += new System.EventHandler(this.CustomReportsWizard_Load);
 			this.panelButtom.ResumeLayout(false);
 			this.ResumeLayout(false);
 
@@ -664,7 +664,7 @@ namespace Reporter.CustomReports
 		/// Load always restarts at step 1 and clears any earlier error before showing the first
 		/// page.
 		/// </summary>
-		private void NewRuleWizard_Load(object sender, System.EventArgs e)
+		private void CustomReportsWizard_Load(object sender, System.EventArgs e)
 		{
 			_CurrentStep = 1;
             _SaveReportsError = "";

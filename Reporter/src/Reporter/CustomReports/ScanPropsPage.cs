@@ -298,7 +298,7 @@ namespace Reporter.CustomReports
 			{
 				// Fill profiles combo
 				FillProfilesCombo();
-				// Only EditReport restores saved values, so LoadData's CreateReport and schedule
+				// Only EditReport restores saved values, so LoadData's NewReport and schedule
 				// branches are not reached from here.
 				if (_Data.Type == WizardType.EditReport)
 				{
@@ -341,7 +341,7 @@ namespace Reporter.CustomReports
 		/// <summary>
 		/// Save all data (copy from page (controls) to data (filter)
 		/// </summary>
-		public void SaveData(Filter filter, WizardData _Data)
+		public void SaveData(Filter filter, WizardData wizData)
 		{
 			// Save profile
 			string profile = this.cmbProfiles.Text;
@@ -370,7 +370,7 @@ namespace Reporter.CustomReports
 			}
 		}
 
-		public void SaveScheduleData(WizardData _Data)
+		public void SaveScheduleData(WizardData wizData)
 		{
 			// Save profile
 			string profile = this.cmbProfiles.Text;
@@ -378,8 +378,8 @@ namespace Reporter.CustomReports
 			{
 				// Mirrors SaveData, writing into the schedule's "tabGeneral" node instead of a
 				// filter tab.
-				_Data.ScheduleSettings.SetScheduledWorkingNode("tabGeneral");
-				_Data.ScheduleSettings.SetProperty("profile",profile);
+				wizData.ScheduleSettings.SetScheduledWorkingNode("tabGeneral");
+				wizData.ScheduleSettings.SetProperty("profile",profile);
 
 				// Save target
 				string targets = "";
@@ -393,7 +393,7 @@ namespace Reporter.CustomReports
 				if(targets != "")
 				{
 					targets = targets.Remove(targets.Length - 1, 1);
-					_Data.ScheduleSettings.SetProperty("scanTarget",targets);
+					wizData.ScheduleSettings.SetProperty("scanTarget",targets);
 				}
 			}
 		}

@@ -319,11 +319,11 @@ namespace Reporter.CustomReports
 						chklbCompareItems.SetItemChecked(i,false);
 
                     // check elements from report
-					string[] tabs = compareSections.Split(';');
-					for (int i = 0;i<tabs.Length;i++)
+					string[] sectionCodes = compareSections.Split(';');
+					for (int i = 0;i<sectionCodes.Length;i++)
 					{
 						for (int j = 0;j<chklbCompareItems.Items.Count;j++) // search corresponding CompareItemCheckBox
-							if (tabs[i] == ((CompareItemCheckBox) chklbCompareItems.Items[j]).CompareTypeField) 
+							if (sectionCodes[i] == ((CompareItemCheckBox) chklbCompareItems.Items[j]).CompareTypeField) 
 							{
 								chklbCompareItems.SetItemChecked(j,true);
 								break;

@@ -63,7 +63,7 @@ namespace Reporter.CustomReports
 		}
 
 		/// <summary>
-		/// Picks the filter by wizard type: the default filter for FilterGeneration, the one with
+		/// Picks the filter by wizard type: the default filter for NewReport, the one with
 		/// FilterId for EditReport, otherwise the one with ScheduleId.
 		/// </summary>
 		private void LoadData()
@@ -165,7 +165,7 @@ namespace Reporter.CustomReports
 		#region Implementation of IWizardPage
 		/// <summary>
 		/// Returns 1 on success and on every later call, and -1 after logging an exception. Only
-		/// EditReport and FilterGeneration load data; other types leave the lists empty.
+		/// EditReport and NewReport load data; other types leave the lists empty.
 		/// </summary>
 		public int InitializePage()
 		{
@@ -239,7 +239,7 @@ namespace Reporter.CustomReports
 		/// Writes nothing when no main field is selected. Otherwise it stores the direction text,
 		/// the selected DbField and all list entries joined by semicolons.
 		/// </summary>
-		public void SaveData(Filter filter, WizardData _Data)
+		public void SaveData(Filter filter, WizardData wizData)
 		{
 			if (cbSortField.SelectedIndex == -1)
 				return;
@@ -279,7 +279,7 @@ namespace Reporter.CustomReports
 			}
 		}
 
-		public void SaveScheduleData(WizardData _Data)
+		public void SaveScheduleData(WizardData wizData)
 		{
 		}
 		#endregion

@@ -1,7 +1,7 @@
 /*
  * Shows the top-count wizard page, where the user picks 20, 10, 5 or a custom count. It loads and
  * saves the topCount and topCountUseOther properties on a filter's tabGeneral tab. InitializePage
- * runs once, loading from the default or edited filter for FilterGeneration and EditReport,
+ * runs once, loading from the default or edited filter for NewReport and EditReport,
  * otherwise from the filter found by ScheduleId. Choosing Other enables the number box, and
  * SaveData turns whichever option is checked back into the two properties.
  */

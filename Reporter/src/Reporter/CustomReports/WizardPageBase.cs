@@ -1,9 +1,9 @@
 /*
- * What the wizard pages added to the first four share: the white top panel with the report's
- * icon, a title and a description; the strings and data the wizard hands every page; refusing an
- * entry with a warning; and reading or writing a value in the filter or schedule that the wizard
- * type names. A value lies on a tab ("tabGeneral", "tabPeriod", ...) or, with tab null, on the
- * filter or scheduled report itself.
+ * What the wizard pages that do not draw their own top panel share: the white top panel with the
+ * report's icon, a title and a description; the strings and data the wizard hands every page;
+ * refusing an entry with a warning; and reading or writing a value in the filter or schedule that
+ * the wizard type names. A value lies on a tab ("tabGeneral", "tabPeriod", ...) or, with tab null,
+ * on the filter or scheduled report itself.
  */
 using System;
 using System.Drawing;
@@ -28,7 +28,8 @@ namespace Reporter.CustomReports
 		private System.Windows.Forms.Label label1;
 
 		/// <summary>
-		/// Builds the top panel the first four pages draw in their designer code.
+		/// Builds the top panel that ScanPropsPage, SelectCompareItems, SortPage and TopCountPage draw in
+		/// their designer code.
 		/// </summary>
 		protected void InitializeTop(string name, string title, string description)
 		{
