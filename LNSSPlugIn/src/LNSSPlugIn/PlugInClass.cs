@@ -752,7 +752,7 @@ namespace LNSSPlugIn
                    // wizard, using the id the wizard wrote into wizData. Its saved name becomes
                    // the node text.
                    Filter filter = filterFramework.FindFilter(wizData.FilterId);
-                   ((FrameworkPlugin)this)._Framework.AddSubnodes(this, m_strItemId, m_sMainPluginId, filter.GetProperty("name", false), wizData.FilterId, imageIndex, imageIndex, false, false);
+                   _Framework.AddSubnodes(this, m_strItemId, m_sMainPluginId, filter.GetProperty("name", false), wizData.FilterId, imageIndex, imageIndex, false, false);
                }
                else
                {
@@ -1016,7 +1016,7 @@ namespace LNSSPlugIn
                    tmpId = m_strItemId;
 
                }
-               ((FrameworkPlugin)this)._Framework.SendRequest(null, "MainApp", "RefreshNodeBefore", false);
+               _Framework.SendRequest(null, "MainApp", "RefreshNodeBefore", false);
               
                ActionItem actionItem = (ActionItem)sender;
                // The condition strings chosen here must match the cases in GetInstantParamList,
@@ -1063,8 +1063,8 @@ namespace LNSSPlugIn
            finally
            {
                m_bLoading = false;
-               ((FrameworkPlugin)this)._Framework.SendRequest(this, "MainApp", "UpdateToolbar", false);
-               ((FrameworkPlugin)this)._Framework.SendRequest(null, "MainApp", "RefreshNodeAfter", false);
+               _Framework.SendRequest(this, "MainApp", "UpdateToolbar", false);
+               _Framework.SendRequest(null, "MainApp", "RefreshNodeAfter", false);
            }
        }
 
@@ -1116,7 +1116,7 @@ namespace LNSSPlugIn
                dlgRes = frmReportWizard.ShowDialog();
                if (dlgRes == DialogResult.OK)
                {
-                    ((FrameworkPlugin)this)._Framework.SendRequest(this, 
+                    _Framework.SendRequest(this, 
                     "ScheduledReport", // PluginId/Node NAME
                     "AddNewScheduledReport", 	// The custom message to be sent
                     false);	//The send requests in an async fashion 
@@ -1655,7 +1655,7 @@ namespace LNSSPlugIn
                dlgRes = frmReportWizard.ShowDialog();
                if (dlgRes == DialogResult.OK)
                {
-                   ((FrameworkPlugin)this)._Framework.SendRequest(this, 
+                   _Framework.SendRequest(this, 
                    "ScheduledReport", // PluginId/Node NAME
                    "AddNewScheduledReport", 	// The custom message to be sent
                    false);	//The send requests in an async fashion 
@@ -1709,7 +1709,7 @@ namespace LNSSPlugIn
                     {
                         // The same full image path is sent for both images of the favourite node.
                         string imageIndex = System.IO.Path.Combine(m_plugin.ImagesFolder, curTool.GetProperty("imageIndex"));
-                        ((FrameworkPlugin)this)._Framework.SendRequest(this, "MainApp", "AddFavoriteReport", false,
+                        _Framework.SendRequest(this, "MainApp", "AddFavoriteReport", false,
                             this,
                             curTool.GetProperty("name"),
                             "fav" + m_strItemId,
@@ -1749,7 +1749,7 @@ namespace LNSSPlugIn
 
                         string imageIndex = System.IO.Path.Combine(m_plugin.ImagesFolder, parentTool.GetProperty("imageIndex"));
 
-                        ((FrameworkPlugin)this)._Framework.SendRequest(this, "MainApp", "AddFavoriteReport", false,
+                        _Framework.SendRequest(this, "MainApp", "AddFavoriteReport", false,
                             this,
                             filter.GetProperty("name", false),
                             "fav" + m_strItemId,
@@ -1802,7 +1802,7 @@ namespace LNSSPlugIn
                         filter.SaveFilters(m_sDataFile);
                     }
 
-                    ((FrameworkPlugin)this)._Framework.SendRequest(this, "MainApp", "RemoveFavoriteReport", false, m_strItemId, m_sMainPluginId);
+                    _Framework.SendRequest(this, "MainApp", "RemoveFavoriteReport", false, m_strItemId, m_sMainPluginId);
                 }
             }
             catch (Exception ex)
@@ -2268,7 +2268,7 @@ namespace LNSSPlugIn
                // The schedule file is saved even when nothing matched.
                scheduleSettings.SaveConfigFile(reporterCRMI.Config.ScheduledReportsFile);
                GFILog.LogEntry(GFILogType.Message, "Scheduler xml file saved.");
-               ((FrameworkPlugin)this)._Framework.SendRequest(this, "ScheduledReport", "RefreshScheduledList", false, m_sMainPluginId);
+               _Framework.SendRequest(this, "ScheduledReport", "RefreshScheduledList", false, m_sMainPluginId);
                //release mutex
                try
                {
@@ -2291,7 +2291,7 @@ namespace LNSSPlugIn
                // The id is copied before DeleteNode, so the same value is used for the
                // generated-plugin table and for the favourite removal.
                string strBeingDeleted = m_strItemId;
-               ((FrameworkPlugin)this)._Framework.DeleteNode(m_strItemId);
+               _Framework.DeleteNode(m_strItemId);
 
                // The id is dropped from the base class's generated report table when present. The
                // host is then asked to remove the fav-prefixed favourite node, whether or not one
@@ -2299,7 +2299,7 @@ namespace LNSSPlugIn
                if (m_hGeneratedReportPlugins.Contains(strBeingDeleted))
                    m_hGeneratedReportPlugins.Remove(strBeingDeleted);
 
-               ((FrameworkPlugin)this)._Framework.SendRequest(this, "MainApp", "RemoveFavoriteReport", false, "fav" + strBeingDeleted, m_sMainPluginId);
+               _Framework.SendRequest(this, "MainApp", "RemoveFavoriteReport", false, "fav" + strBeingDeleted, m_sMainPluginId);
            }
            catch (Exception ex)
            {

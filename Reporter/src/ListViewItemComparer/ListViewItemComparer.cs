@@ -73,12 +73,11 @@ namespace ListViewItemComparer
             const int HDM_FIRST = 0x1200;
             const int HDM_SETIMAGELIST = HDM_FIRST + 8;
 
-            int wparam;
             // Gets the ListView's header control handle; the image list is then sent to that
             // header, not to the list itself.
             IntPtr hdr = SendMessage(lv.Handle, LVM_GETHEADER, new IntPtr(0), new IntPtr(0));
 
-            SendMessage(hdr, HDM_SETIMAGELIST, new IntPtr(wparam = 0), il.Handle);
+            SendMessage(hdr, HDM_SETIMAGELIST, new IntPtr(0), il.Handle);
         }
 
         public static void SortList(ListView lv, int columnIdx, SortOrder order)

@@ -273,7 +273,7 @@ namespace Reporter.CustomReports
 
 				try
 				{
-					retValue = (object)mi.Invoke(null, paramArray); 
+					retValue = mi.Invoke(null, paramArray); 
 				}
 				catch (Exception e)
 				{

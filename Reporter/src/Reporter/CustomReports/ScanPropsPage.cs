@@ -141,11 +141,10 @@ namespace Reporter.CustomReports
 					if(targetsList != null && targetsList.Trim().Length != 0)
 					{
 						string[] targets;
-						string s = targetsList;
 
 						// Targets are stored ';'-joined by SaveData, so "a;c" yields "a" and "c";
 						// names with no matching list item are ignored.
-						targets = s.Split(new char[] {';'});
+						targets = targetsList.Split(new char[] {';'});
 
 						int idx1;
 						foreach(string str in targets)
