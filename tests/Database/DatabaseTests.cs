@@ -26,7 +26,7 @@ namespace Tests.Database
             ADODB.ConnectionClass conn = new ADODB.ConnectionClass();
             conn.Open(ConnectionString(), "", "", 0);
             ADODB.Recordset rs = new ADODB.Recordset();
-            rs.Open(sql, conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, 1);
+            rs.Open(sql, conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, (int)ADODB.CommandTypeEnum.adCmdText);
             return rs;
         }
 

@@ -151,7 +151,7 @@ namespace Tests.Run
             ADODB.ConnectionClass connection = new ADODB.ConnectionClass();
             connection.Open(new PluginSettings(null, new PluginConfig("mainPluginLNSS8Id").ConnectionStringFile).ConnectionString, "", "", 0);
             ADODB.Recordset rs = new ADODB.Recordset();
-            rs.Open(sql, connection, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, 1);
+            rs.Open(sql, connection, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, (int)ADODB.CommandTypeEnum.adCmdText);
             List<string[]> rows = new List<string[]>();
             for (rs.MoveFirst(); !rs.EOF; rs.MoveNext())
                 rows.Add(fields.Select(field => Convert.ToString(rs.Fields[field].Value)).ToArray());

@@ -980,7 +980,7 @@ namespace LNSSPlugIn
                    ADODB.RecordsetClass rs = new ADODB.RecordsetClass();
                    // Ids are read in descending order. The loop breaks at the first id not in the
                    // list, so bFound stays true only when every row is listed.
-                   rs.Open("Select [ScanId] From [Scan] ORDER By [ScanId] Desc", conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, 1);
+                   rs.Open("Select [ScanId] From [Scan] ORDER By [ScanId] Desc", conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, (int)ADODB.CommandTypeEnum.adCmdText);
                    rs.MoveFirst();
                    while (!rs.EOF)
                    {

@@ -67,7 +67,7 @@ namespace LNSSPlugIn
 				ADODB.ConnectionClass conn = new ADODB.ConnectionClass();
 				conn.Open(sInnerSqlConnectString , "" , "" , 0 );
 				ADODB.Recordset rs = new Recordset();
-				rs.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+				rs.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 				rs.MoveFirst();
 				if(!rs.EOF)
 					createdOn= rs.Fields["CreatedOn"].Value.ToString();
@@ -112,7 +112,7 @@ namespace LNSSPlugIn
 				ADODB.ConnectionClass conn = new ADODB.ConnectionClass();
 				conn.Open(sInnerSqlConnectString , "" , "" , 0 );
 				ADODB.Recordset rs = new Recordset();
-				rs.Open("Select * From [Scans] WHERE [Scans].[Session]='"+Format4Sql(scanSession)+"'", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+				rs.Open("Select * From [Scans] WHERE [Scans].[Session]='"+Format4Sql(scanSession)+"'", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 				rs.MoveFirst();
 				if(!rs.EOF)
 					createdOn= rs.Fields["CreatedOn"].Value.ToString();
@@ -948,7 +948,7 @@ namespace LNSSPlugIn
 			adoConn.Open(pSettings.ConnectionString, "", "", 0);
 			ADODB.Recordset adoRst=new Recordset();
 			string queryString="SELECT MAX([ComparesId]) AS [MaxComparesID] FROM [Compares]";
-			adoRst.Open(queryString, adoConn, CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic, 1);
+			adoRst.Open(queryString, adoConn, CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic, (int)CommandTypeEnum.adCmdText);
 			adoRst.MoveFirst();
 			if(!adoRst.EOF)
 			{
@@ -1015,7 +1015,7 @@ namespace LNSSPlugIn
 						strQuery="SELECT [Session] FROM [Scans] WHERE " 
 							+ hasStandardString + " [Profile]='"+Format4Sql(profile)+"' ORDER BY [CreatedOn]";
 
-					rstExi.Open(strQuery, connExi, CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic, 1);
+					rstExi.Open(strQuery, connExi, CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic, (int)CommandTypeEnum.adCmdText);
 					rstExi.MoveFirst();
 				
 					ArrayList scanSessions=new ArrayList();
@@ -1070,7 +1070,7 @@ namespace LNSSPlugIn
 							string reference_session="";
 							string strReferenceData="SELECT [Session] FROM [Scans] INNER JOIN [Scan] ON [Scan].[ScansID]=[Scans].[ScansID] WHERE [ScanID]="+referenceScanCreateDate.ToString();
 							ADODB.Recordset rstReferenceSession=new Recordset();
-							rstReferenceSession.Open(strReferenceData, connExi , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+							rstReferenceSession.Open(strReferenceData, connExi , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 							rstReferenceSession.MoveFirst();
 							if(!rstReferenceSession.EOF)
 								reference_session=rstReferenceSession.Fields["Session"].Value.ToString();
@@ -1162,7 +1162,7 @@ namespace LNSSPlugIn
 							+ hasStandardString + " [Profile]='"+Format4Sql(profile)+"' ORDER BY [CreatedOn]";
 
 					GFILog.LogEntry(GFILogType.Informational, "Filter query for generation : "+strQuery);
-					rstExi.Open(strQuery, connExi, CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic, 1);
+					rstExi.Open(strQuery, connExi, CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic, (int)CommandTypeEnum.adCmdText);
 					rstExi.MoveFirst();
 				
 					ArrayList scanSessions=new ArrayList();
@@ -1215,7 +1215,7 @@ namespace LNSSPlugIn
 							string reference_session="";
 							string strReferenceData="SELECT [Session] FROM [Scans] INNER JOIN [Scan] ON [Scan].[ScansID]=[Scans].[ScansID] WHERE [ScanID]="+referenceScanCreateDate.ToString();
 							ADODB.Recordset rstReferenceSession=new Recordset();
-							rstReferenceSession.Open(strReferenceData, connExi , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+							rstReferenceSession.Open(strReferenceData, connExi , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 							rstReferenceSession.MoveFirst();
 							if(!rstReferenceSession.EOF)
 								reference_session=rstReferenceSession.Fields["Session"].Value.ToString();
@@ -1314,7 +1314,7 @@ namespace LNSSPlugIn
 					ADODB.ConnectionClass profileconn=new ADODB.ConnectionClass();
 					profileconn.Open(m_sConnString , "" , "" , 0 );
 					ADODB.Recordset rstProfile=new Recordset();
-					rstProfile.Open("SELECT * FROM [Scans] WHERE [Profile]='"+profile+"'", profileconn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+					rstProfile.Open("SELECT * FROM [Scans] WHERE [Profile]='"+profile+"'", profileconn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 					rstProfile.MoveFirst();
 					if(rstProfile.EOF)
 					{
@@ -1347,7 +1347,7 @@ namespace LNSSPlugIn
 						ADODB.ConnectionClass targetConn=new ADODB.ConnectionClass();
 						targetConn.Open(m_sConnString , "" , "" , 0 );
 						ADODB.Recordset rstTarget=new Recordset();
-						rstTarget.Open("SELECT * FROM [Scans] WHERE [ScanTarget]='"+Format4Sql(curr)+"' AND [Profile]='"+profile+"'", targetConn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+						rstTarget.Open("SELECT * FROM [Scans] WHERE [ScanTarget]='"+Format4Sql(curr)+"' AND [Profile]='"+profile+"'", targetConn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 						rstTarget.MoveFirst();
 						if(!rstTarget.EOF)
 							validTarget=true;
@@ -2146,7 +2146,7 @@ namespace LNSSPlugIn
 					ADODB.ConnectionClass conn=new ADODB.ConnectionClass();
 					conn.Open(sConnectString, "", "", 0);									
 					ADODB.Recordset rstScans=new Recordset();
-					rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+					rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 					rstScans.MoveFirst();
 					if(!rstScans.EOF)
 						selectedScans=rstScans.Fields["Session"].Value.ToString();
@@ -2166,7 +2166,7 @@ namespace LNSSPlugIn
 					ADODB.ConnectionClass conn=new ADODB.ConnectionClass();
 					conn.Open(sConnectString, "", "", 0);									
 					ADODB.Recordset rstScans=new Recordset();
-					rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+					rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 					string[] chosenSessions=selectedScans.Split(",".ToCharArray());
 					strQuery="(";
 					bool sessionFound=false;
@@ -2226,7 +2226,7 @@ namespace LNSSPlugIn
 						ADODB.ConnectionClass conn=new ADODB.ConnectionClass();
 						conn.Open(m_sConnectionString, "", "", 0);									
 						ADODB.Recordset rstScans=new Recordset();
-						rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+						rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 						rstScans.MoveFirst();
 						if(!rstScans.EOF)
 							selectedScans=rstScans.Fields["Session"].Value.ToString();
@@ -2264,7 +2264,7 @@ namespace LNSSPlugIn
 						ADODB.ConnectionClass conn=new ADODB.ConnectionClass();
 						conn.Open(m_sConnectionString, "", "", 0);									
 						ADODB.Recordset rstScans=new Recordset();
-						rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+						rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 						rstScans.MoveFirst();
 						if(!rstScans.EOF)
 							selectedScans=rstScans.Fields["Session"].Value.ToString();
@@ -2324,7 +2324,7 @@ namespace LNSSPlugIn
 				ADODB.ConnectionClass conn=new ADODB.ConnectionClass();
 				conn.Open(sConnectionString, "", "", 0);									
 				ADODB.Recordset rstScans=new Recordset();
-				rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , 1);
+				rstScans.Open("Select * From Scans ORDER By [CreatedOn] Desc", conn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 				rstScans.MoveFirst();
 				if(!rstScans.EOF)
 					lastScanSelection=rstScans.Fields["Session"].Value.ToString();

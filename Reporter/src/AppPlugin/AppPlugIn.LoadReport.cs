@@ -125,7 +125,7 @@ namespace AppPlugin
             try
             {
                 ADODB.Recordset rows = new ADODB.Recordset();
-                rows.Open(sql, conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, 1);
+                rows.Open(sql, conn, ADODB.CursorTypeEnum.adOpenDynamic, ADODB.LockTypeEnum.adLockOptimistic, (int)ADODB.CommandTypeEnum.adCmdText);
                 return rows;
             }
             finally
