@@ -1316,7 +1316,10 @@ namespace LNSSPlugIn
 					ADODB.Recordset rstProfile=new Recordset();
 					rstProfile.Open("SELECT * FROM [Scans] WHERE [Profile]='"+profile+"'", profileconn , CursorTypeEnum.adOpenDynamic , LockTypeEnum.adLockOptimistic , (int)CommandTypeEnum.adCmdText);
 					rstProfile.MoveFirst();
-					if(rstProfile.EOF)
+					bool profileFound=!rstProfile.EOF;
+					rstProfile.Close();
+					profileconn.Close();
+					if(!profileFound)
 					{
 						missingProfile=profile;
 						missingType="profile";
@@ -2232,6 +2235,8 @@ namespace LNSSPlugIn
 							selectedScans=rstScans.Fields["Session"].Value.ToString();
 						else
 							selectedScans="";		
+						rstScans.Close();
+						conn.Close();
 					}
 					else
 					{
@@ -2270,6 +2275,8 @@ namespace LNSSPlugIn
 							selectedScans=rstScans.Fields["Session"].Value.ToString();
 						else
 							selectedScans="";		
+						rstScans.Close();
+						conn.Close();
 					}
 					else
 					{
