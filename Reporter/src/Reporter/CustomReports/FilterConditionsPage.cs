@@ -231,10 +231,12 @@ namespace Reporter.CustomReports
 				filter.SetQueryProperty("name", item.Name);
 				filter.SetQueryProperty("stringcondition", item.StrCondition);
 				filter.SetQueryProperty("operator", i == 0 ? "" : item.Operator);
-				string[] kept = { "lbracket", item.LBracket, "rbracket", item.RBracket, "perscan", item.PerScan };
-				for (int k = 0; k < kept.Length; k += 2)
-					if (kept[k + 1].Length > 0)
-						filter.SetQueryProperty(kept[k], kept[k + 1]);
+				if (item.LBracket.Length > 0)
+					filter.SetQueryProperty("lbracket", item.LBracket);
+				if (item.RBracket.Length > 0)
+					filter.SetQueryProperty("rbracket", item.RBracket);
+				if (item.PerScan.Length > 0)
+					filter.SetQueryProperty("perscan", item.PerScan);
 			}
 		}
 
